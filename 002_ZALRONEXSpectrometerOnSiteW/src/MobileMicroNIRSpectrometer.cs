@@ -439,7 +439,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
             this.CalibrationInformation = new CalibrationInfo(info);
 
             // An uncalibrated instrument aborts initialization before any further device writes.
-            if (this.CalibrationInformation.CalibrationState == CalibrationInfo.CalibrationStates.NotCalibrated)
+            if (this.CalibrationInformation.CalibrationState == CalibrationStates.NotCalibrated)
             {
                 throw new Exception("Instrument is not calibrated.");
             }
@@ -529,7 +529,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
                 calibration = await this.RetrieveCalibrationRecordAsync();
             }
 
-            this.SpectrometerData.AssignCalibrationRecord(this.CalibrationInformation.SerialNumber, calibration);
+            this.SpectrometerData.AssignCalibrationRecord(this.CalibrationInformation.SerialNumber, calibration, this.CalibrationInformation.NominalIntegrationTime);
 
             // The scan and spectra handlers are attached only after the record is assigned, so
             // listeners get no events raised during assignment.
@@ -1012,7 +1012,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
             //
             // (IntegrationTime * (Replicates + 1) * 110) / 100 / 1000 + 5000, result expressed in mSec.
             //
-            return ((int)(this.IntegrationTime * (this.Replicates + 1) * 110) / 100 / 1000 + 5000);
+            return ((int)((ulong)this.IntegrationTime * (this.Replicates + 1) * 110 / 100 / 1000 + 5000));
         }
     }
 }

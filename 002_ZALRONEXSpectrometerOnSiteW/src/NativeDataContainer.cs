@@ -67,7 +67,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
         /// An empty or null record string is ignored and leaves the current calibration unchanged.
         /// A record for a different serial number throws before anything is assigned.
         /// </summary>
-        public void AssignCalibrationRecord(string serialNumber, string b64)
+        public void AssignCalibrationRecord(string serialNumber, string b64, uint nominalIntegrationTimeUs)
         {
             if (string.IsNullOrEmpty(b64)) return;
 
@@ -82,17 +82,18 @@ namespace ZALRONEX.Spectrometer.OnSiteW
             if (cr.TBNN != null && cr.TBND != null)
             {
                 virtualizer = new VirtualScan.V2.Virtualizer();
+                virtualizer.NominalIntegrationTimeUs = nominalIntegrationTimeUs;
                 ((VirtualScan.V2.Virtualizer)virtualizer).TBNN = cr.TBNN;
                 ((VirtualScan.V2.Virtualizer)virtualizer).TBND = cr.TBND;
             }
             // A simulated record still loads wavelengths and tables, but the state is set to
             // NotCalibrated.
-            CalibrationState = cr.Simulation ? Enumerations.CalibrationStates.NotCalibrated : Enumerations.CalibrationStates.Calibrated;
+            CalibrationState = cr.Simulation ? Enumerations.CalibrationStates.NotCalibrated : Enumerations.CalibrationStates.UsingCalibrationRecord;
         }
 
         /// <summary>
-        /// Routes a scan to the matching property by its ScanType. A null scan is ignored, and an
-        /// unknown type throws.
+        /// Routes a scan to the matching property by its ScanType; free-agent scans arrive as
+        /// Unknown. A null scan is ignored, and any other type throws.
         /// </summary>
         public void Assign(SpectraData sd)
         {
@@ -100,7 +101,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
             if (sd.ScanType == Enumerations.ScanType.Sample) { Sample = sd; return;}
             if (sd.ScanType == Enumerations.ScanType.Zero) { Zero = sd; return; }
             if (sd.ScanType == Enumerations.ScanType.Reference) { Reference = sd; return; }
-            if (sd.ScanType == Enumerations.ScanType.FreeAgent) { FreeAgentScan = sd; return; }
+            if (sd.ScanType == Enumerations.ScanType.Unknown) { FreeAgentScan = sd; return; }
             throw new Exception("Illegal ScanType");
         }
 

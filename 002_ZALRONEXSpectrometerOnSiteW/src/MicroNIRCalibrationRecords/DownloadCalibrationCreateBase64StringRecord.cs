@@ -4,7 +4,6 @@ using System.Linq;
 using System.Threading.Tasks;
 
 using ZALRONEX.Spectrometer.OnSiteW.MicroNIRHelperLib.Converters;
-using ZALRONEX.Spectrometer.OnSiteW.MicroNIRHelperLib.InterfaceTransmitters;
 
 namespace ZALRONEX.Spectrometer.OnSiteW.MicroNIRCalibrationRecords
 {

@@ -1,5 +1,3 @@
-using ZALRONEX.Spectrometer.OnSiteW.ErrorManagement;
-
 namespace ZALRONEX.Spectrometer.OnSiteW.MicroNIRHelperLib
 {
     /// <summary>
@@ -27,7 +25,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.MicroNIRHelperLib
         {
             return this.AcquisitionMode == MobileMicroNIRSpectrometer.AcquisitionModes.SampleAutonomous ||
                     this.AcquisitionMode == MobileMicroNIRSpectrometer.AcquisitionModes.SampleAutoZero ||
-                    this.AcquisitionMode == MobileMicroNIRSpectrometer.AcquisitionModes.SAMPLE_AUTONOMOUS_OVERCLOCK ||
+                    this.AcquisitionMode == MobileMicroNIRSpectrometer.AcquisitionModes.ZeroAutonomous ||
                     this.AcquisitionMode == MobileMicroNIRSpectrometer.AcquisitionModes.ReferenceAutonomous ||
                     this.AcquisitionMode == MobileMicroNIRSpectrometer.AcquisitionModes.FreeAgentAutonomous ||
                     this.AcquisitionMode == MobileMicroNIRSpectrometer.AcquisitionModes.SampleAutonomousStaticLamps ||
