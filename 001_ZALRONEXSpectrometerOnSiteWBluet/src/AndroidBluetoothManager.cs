@@ -57,6 +57,9 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Bluetooth.Droid
         {
             Console.WriteLine("ConnectToPeripheral: name = {0}", peripheral.Name);
             AndroidBlePeripheral androidPeripheral = peripheral as AndroidBlePeripheral;
+            // The app clears the discovered list before it connects; keep this wrapper known so the
+            // Connected callback finds it (and hands back the same object).
+            lock (_syncObj) _discoveredPeripherals[androidPeripheral.ID] = androidPeripheral;
             // AutoConnect is true, so the platform may connect later whenever the device comes
             // into range instead of failing fast.
             androidPeripheral.BluetoothDevice.ConnectGatt(Android.App.Application.Context, true, _gattCallback);

@@ -1,0 +1,11 @@
+// Stand-in for Microcharts.Forms.ChartView: the Xamarin.Forms view with a bindable Chart.
+using Xamarin.Forms;
+
+namespace Microcharts.Forms
+{
+    public class ChartView : View
+    {
+        public static readonly BindableProperty ChartProperty = BindableProperty.Create(nameof(Chart), typeof(Chart), typeof(ChartView));
+        public Chart Chart { get => (Chart)GetValue(ChartProperty); set => SetValue(ChartProperty, value); }
+    }
+}

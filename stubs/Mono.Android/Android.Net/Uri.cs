@@ -1,0 +1,18 @@
+// Stand-in for Android.Net.Uri (Mono.Android): file:// addresses of files on the device.
+namespace Android.Net
+{
+    public class Uri
+    {
+        readonly System.Uri uri;
+
+        Uri(System.Uri uri) { this.uri = uri; }
+
+        public static Uri FromFile(Java.IO.File file) => new Uri(new System.Uri(file.AbsolutePath));
+
+        public static Uri Parse(string uriString) => new Uri(new System.Uri(uriString));
+
+        public string Path => uri.LocalPath;
+
+        public override string ToString() => uri.AbsoluteUri;
+    }
+}

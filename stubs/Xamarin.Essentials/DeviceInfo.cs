@@ -1,0 +1,10 @@
+// Stand-in for Xamarin.Essentials.DeviceInfo: the host is a simulated (virtual) Android device.
+namespace Xamarin.Essentials
+{
+    public enum DeviceType { Unknown, Physical, Virtual }
+
+    public static class DeviceInfo
+    {
+        public static DeviceType DeviceType => DeviceType.Virtual;
+    }
+}
