@@ -32,6 +32,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
         private readonly BlockingCollection<byte[]> _replies = new BlockingCollection<byte[]>();
         private Action<byte[]> _autonomousPacketHandler;
         private bool _disposed;
+        private bool _silent;
 
         public MobileMicroNIR(IPacketTransceiver packetTransceiver)
         {
@@ -49,7 +50,10 @@ namespace ZALRONEX.Spectrometer.OnSiteW
             }
         }
 
-        public Boolean IsReady { get { return !_disposed && _transceiver.IsOpen; } }
+        /// <summary>
+        /// Ready while the link is open and the last request was answered.
+        /// </summary>
+        public Boolean IsReady { get { return !_disposed && !_silent && _transceiver.IsOpen; } }
 
         public async Task<bool> Ping()
         {
@@ -301,9 +305,12 @@ namespace ZALRONEX.Spectrometer.OnSiteW
                 int left = msecTimeout - (int)watch.ElapsedMilliseconds;
                 if (left <= 0 || !_replies.TryTake(out reply, left, token))
                 {
+                    _silent = true;
                     throw new TimeoutException(string.Format("No reply to command 0x{0:X2}.", code));
                 }
             } while (reply[0] != code);
+
+            _silent = false;
 
             return reply.Skip(1).ToArray();
         }

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using OfficeOpenXml;
-using SciR.Services.TableStorageService;
+using static SciR.Services.TableStorageService;
 using SciR.SqliteDatabase.LocalDatasource;
 using Syncfusion.Drawing;
 using Syncfusion.Pdf;
@@ -690,8 +690,6 @@ namespace SciR.Classes
         private static void WriteAnaliseToExcel(List<SampleData> LoadedData, String file)
         {
             FileInfo excelFile = new FileInfo(file);
-            // EPPlus from version 5 throws on package use unless a license context is set first.
-            ExcelPackage.LicenseContext = LicenseContext.Commercial;  //EPPLUS 5 IS HERE NEEDS TO BE SET
             //First Delete the file if already exists
             if (excelFile.Exists)
             {

@@ -46,7 +46,7 @@ namespace SciR.Services
                 var k = new Guest { name = user, pass = pass };
                 string json = JsonConvert.SerializeObject(k);
 
-                var httpWebRequest = (HttpWebRequest)WebRequest.Create(@"https://mobile-api.example/api/clientAuth");
+                var httpWebRequest = (HttpWebRequest)WebRequest.Create((Environment.GetEnvironmentVariable("SCIR_API_URL") ?? "https://mobile-api.example") + "/api/clientAuth");
                 httpWebRequest.Method = "POST";
                 httpWebRequest.ContentType = "application/json";
 
@@ -107,7 +107,7 @@ namespace SciR.Services
                 var k = new Guest { name = UserName, pass = Pass };
                 string json = JsonConvert.SerializeObject(k);
 
-                var httpWebRequest = (HttpWebRequest)WebRequest.Create(@"https://mobile-api.example/api/getCustomerApplications?code=YOUR_FUNCTION_KEY");
+                var httpWebRequest = (HttpWebRequest)WebRequest.Create((Environment.GetEnvironmentVariable("SCIR_API_URL") ?? "https://mobile-api.example") + "/api/getCustomerApplications?code=YOUR_FUNCTION_KEY");
                 httpWebRequest.Method = "POST";
                 httpWebRequest.ContentType = "application/json";
 

@@ -27,6 +27,7 @@ namespace SciR.ViewModels
 
         public ConnectViewModel()
         {
+            DiscoveredPeripherals = new ObservableCollection<IBlePeripheral>();
         }
 
         public string ConnectedPeripheral
@@ -36,8 +37,9 @@ namespace SciR.ViewModels
         }
 
         /// <summary>
-        /// Subscribes before the scan starts, so early discoveries are not missed. Scanning stops
-        /// after unsubscribing.
+        /// Subscribes before the scan starts, and clears the peripherals the app's own scan already
+        /// reported, so they are reported again to this list. Discoveries are handled on the main
+        /// thread. Scanning stops after unsubscribing.
         /// </summary>
         internal void EnablePeripheralScan(bool enable)
         {
@@ -45,7 +47,8 @@ namespace SciR.ViewModels
             {
                     if (enable)
                     {
-                        MessagingCenter.Subscribe<IBlePeripheral>(this, MessageIds.PeripheralDiscovered, HandlePeripheralDiscovered);
+                        MessagingCenter.Subscribe<IBlePeripheral>(this, MessageIds.PeripheralDiscovered, p => Device.BeginInvokeOnMainThread(() => HandlePeripheralDiscovered(p)));
+                        DependencyService.Get<IBluetoothManager>().ClearDiscoveredPeripherals();
                     }
                     else
                     {
@@ -69,7 +72,7 @@ namespace SciR.ViewModels
 
         /// <summary>
         /// async void, so callers cannot await it or see its exceptions. After the awaited Stop,
-        /// the remaining steps may run off the main thread.
+        /// the remaining steps go on on the caller's (main) thread.
         /// </summary>
         internal async void UnlinkPeripheral()
         {
@@ -79,7 +82,7 @@ namespace SciR.ViewModels
             if (App.Singleton.ConnectionManager.Peripheral != null)
             {
                 manager.DisconnectFromPeripheral(App.Singleton.ConnectionManager.Peripheral);
-                await App.Singleton.ConnectionManager.Stop().ConfigureAwait(false);
+                await App.Singleton.ConnectionManager.Stop();
             }
 
             EnablePeripheralScan(true);

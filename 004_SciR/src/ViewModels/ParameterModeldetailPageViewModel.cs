@@ -5,7 +5,6 @@ using System;
 
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
-using SciR.Services.Interface;
 using SciR.Services;
 
 

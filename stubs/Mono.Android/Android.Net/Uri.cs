@@ -9,8 +9,6 @@ namespace Android.Net
 
         public static Uri FromFile(Java.IO.File file) => new Uri(new System.Uri(file.AbsolutePath));
 
-        public static Uri Parse(string uriString) => new Uri(new System.Uri(uriString));
-
         public string Path => uri.LocalPath;
 
         public override string ToString() => uri.AbsoluteUri;

@@ -4,13 +4,13 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
-using ObnoVan.Classes;
-using ObnoVan.Services;
-using ObnoVan.SqliteDatabase.LocalDatasource;
+using SciR.Classes;
+using SciR.Services;
+using SciR.SqliteDatabase.LocalDatasource;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 
-namespace ObnoVan.ViewModels
+namespace SciR.ViewModels
 {
     public class HistoryViewModel : BaseViewModel
     {

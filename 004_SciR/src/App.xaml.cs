@@ -1,9 +1,8 @@
-using ObnoVan.SqliteDatabase;
+using SciR.SqliteDatabase;
 using Syncfusion.Licensing;
 using System;
 using System.Collections.Generic;
-using ObnoVan.Classes;
-using ObnoVan.Logger;
+using SciR.Classes;
 using ZALRONEX.Spectrometer.OnSiteW;
 using ZALRONEX.Spectrometer.OnSiteW.Bluetooth;
 using Xamarin.Forms;
@@ -11,15 +10,15 @@ using Xamarin.Forms.Xaml;
 using System.Threading.Tasks;
 using System.Runtime.InteropServices.ComTypes;
 using XF.Material.Forms;
-using ObnoVan.Views;
+using SciR.Views;
 using Microsoft.AppCenter;
 using Microsoft.AppCenter.Crashes;
 using Microsoft.AppCenter.Analytics;
-using ObnovanEngine;
+using ScirEngine;
 
 [assembly: XamlCompilation(XamlCompilationOptions.Compile)]
 
-namespace ObnoVan
+namespace SciR
 {
     public partial class App : Application
     {
@@ -39,6 +38,7 @@ namespace ObnoVan
             _bluetoothManager = DependencyService.Get<IBluetoothManager>();
             _bluetoothManager.PeripheralDiscovered += OnBluetoothManagerPeripheralDiscovered;
             ConnectionManager = new ConnectionManager();
+            MessagingCenter.Subscribe<IBlePeripheral>(this, MessageIds.LinkPeripheral, p => ConnectionManager.Start(p));
             Material.Init(this);
             MainPage = new MainPage();
             // Relies on ConnectionManager and the discovery handler being set up above.

@@ -1,0 +1,38 @@
+using System;
+using System.Threading.Tasks;
+using SciR.Classes;
+using SciR.Models;
+using SQLite;
+using Xamarin.Forms;
+
+namespace SciR.SqliteDatabase
+{
+    /// <summary>
+    /// The app's SQLite database (samples, applications, scan settings) in the documents folder.
+    /// </summary>
+    public class DbContext
+    {
+        private const string DbFileName = "SciR.db3";
+
+        private readonly Lazy<Task> init;
+
+        public DbContext()
+        {
+            GetDbDir = DependencyService.Get<IHelper>().GetFilePath(DbFileName);
+            Connection = new SQLiteAsyncConnection(GetDbDir);
+            init = new Lazy<Task>(() => Connection.CreateTablesAsync<SampleData, UniversalApplication, ScanConfigs>());
+        }
+
+        /// <summary>
+        /// Full path of the database file.
+        /// </summary>
+        public string GetDbDir { get; }
+
+        public SQLiteAsyncConnection Connection { get; }
+
+        /// <summary>
+        /// Creates the tables once; the datasources await it before each use.
+        /// </summary>
+        public Task InitAsync() => init.Value;
+    }
+}
