@@ -5,4 +5,5 @@ cd "$(dirname "$0")"
 bash stubs/Syncfusion/install-fonts.sh
 dotnet restore SciR.sln
 dotnet build SciR.sln --no-restore -c Debug
+. stubs/services.sh
 dotnet test SciR.sln --no-build -c Debug

@@ -1,4 +1,4 @@
-// Stand-in for Microcharts: chart entries and the chart kinds, which hold the entries a ChartView shows.
+// Stand-in for Microcharts: chart entries and the bar chart (the kind the app uses), which hold the entries a ChartView shows.
 using System.Collections.Generic;
 using SkiaSharp;
 
@@ -19,8 +19,4 @@ namespace Microcharts
     }
 
     public class BarChart : Chart { }
-
-    public class LineChart : Chart { }
-
-    public class DonutChart : Chart { }
 }
