@@ -7,17 +7,17 @@ namespace Xamarin.Essentials
 {
     public enum NetworkAccess { None, Internet }
 
-    public enum ConnectionProfile { Unknown, Cellular, Ethernet, WiFi }
+    public enum ConnectionProfile { Cellular, WiFi }
 
     public static class Connectivity
     {
         public static NetworkAccess NetworkAccess => NetworkInterface.GetIsNetworkAvailable() ? NetworkAccess.Internet : NetworkAccess.None;
 
         public static IEnumerable<ConnectionProfile> ConnectionProfiles => NetworkInterface.GetAllNetworkInterfaces()
-            .Where(n => n.OperationalStatus == OperationalStatus.Up && n.NetworkInterfaceType != NetworkInterfaceType.Loopback)
-            .Select(n => n.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 ? ConnectionProfile.WiFi
-                : n.NetworkInterfaceType == NetworkInterfaceType.Wwanpp || n.NetworkInterfaceType == NetworkInterfaceType.Wwanpp2 ? ConnectionProfile.Cellular
-                : n.NetworkInterfaceType == NetworkInterfaceType.Ethernet ? ConnectionProfile.Ethernet : ConnectionProfile.Unknown)
+            .Where(n => n.OperationalStatus == OperationalStatus.Up)
+            .SelectMany(n => n.NetworkInterfaceType == NetworkInterfaceType.Wireless80211 ? new[] { ConnectionProfile.WiFi }
+                : n.NetworkInterfaceType == NetworkInterfaceType.Wwanpp || n.NetworkInterfaceType == NetworkInterfaceType.Wwanpp2 ? new[] { ConnectionProfile.Cellular }
+                : new ConnectionProfile[0])
             .Distinct();
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for Xamarin.Essentials.DeviceInfo: the host is a simulated (virtual) Android device.
 namespace Xamarin.Essentials
 {
-    public enum DeviceType { Unknown, Physical, Virtual }
+    public enum DeviceType { Virtual }
 
     public static class DeviceInfo
     {

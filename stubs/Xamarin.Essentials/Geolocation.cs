@@ -10,9 +10,8 @@ namespace Xamarin.Essentials
 
     public class GeolocationRequest
     {
-        public GeolocationRequest(GeolocationAccuracy accuracy) { DesiredAccuracy = accuracy; }
-
-        public GeolocationAccuracy DesiredAccuracy { get; }
+        // The fix has one accuracy, so the one asked for changes nothing.
+        public GeolocationRequest(GeolocationAccuracy accuracy) { }
     }
 
     public class Location
@@ -21,9 +20,9 @@ namespace Xamarin.Essentials
 
         public Location(double latitude, double longitude) { Latitude = latitude; Longitude = longitude; }
 
-        public double Latitude { get; set; }
-        public double Longitude { get; set; }
-        public double? Altitude { get; set; }
+        public double Latitude { get; }
+        public double Longitude { get; }
+        public double? Altitude { get; }
     }
 
     public static class Geolocation

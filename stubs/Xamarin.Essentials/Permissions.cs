@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
-    public enum PermissionStatus { Unknown, Denied, Granted }
+    public enum PermissionStatus { Granted }
 
     public static class Permissions
     {

@@ -34,18 +34,6 @@ namespace Xamarin.Forms
         public MainThreadContext(Handler handler) { this.handler = handler; }
 
         public override void Post(SendOrPostCallback d, object state) => handler.Post(() => d(state));
-
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (Looper.MainLooper.IsCurrentThread) { d(state); return; }
-            using (var done = new ManualResetEventSlim())
-            {
-                handler.Post(() => { try { d(state); } finally { done.Set(); } });
-                done.Wait();
-            }
-        }
-
-        public override SynchronizationContext CreateCopy() => this;
     }
 
     class AndroidPlatformServices : IPlatformServices

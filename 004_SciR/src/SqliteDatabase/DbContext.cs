@@ -34,5 +34,14 @@ namespace SciR.SqliteDatabase
         /// Creates the tables once; the datasources await it before each use.
         /// </summary>
         public Task InitAsync() => init.Value;
+
+        /// <summary>
+        /// The connection, once the tables exist.
+        /// </summary>
+        public async Task<SQLiteAsyncConnection> GetConnectionAsync()
+        {
+            await InitAsync().ConfigureAwait(false);
+            return Connection;
+        }
     }
 }

@@ -103,12 +103,10 @@ namespace Android.Bluetooth
             return true;
         }
 
+        /// <summary>No callback here takes read values, so a read only needs the link up.</summary>
         public bool ReadCharacteristic(BluetoothGattCharacteristic characteristic)
         {
-            if (!_connected)
-                return false;
-            BluetoothRadio.Post(() => _callback.OnCharacteristicRead(this, characteristic, GattStatus.Success));
-            return true;
+            return _connected;
         }
 
         /// <summary>Sends a frame from the instrument as notifications of at most 20 bytes.</summary>
@@ -139,7 +137,5 @@ namespace Android.Bluetooth
         public virtual void OnCharacteristicChanged(BluetoothGatt gatt, BluetoothGattCharacteristic characteristic) { }
 
         public virtual void OnCharacteristicWrite(BluetoothGatt gatt, BluetoothGattCharacteristic characteristic, GattStatus status) { }
-
-        public virtual void OnCharacteristicRead(BluetoothGatt gatt, BluetoothGattCharacteristic characteristic, GattStatus status) { }
     }
 }

@@ -1,4 +1,4 @@
-// Stand-in for Android.Content.Intent (Mono.Android): an action with its data, type, categories and extras.
+// Stand-in for Android.Content.Intent (Mono.Android): an action with its data, type and extras.
 using System.Collections.Generic;
 
 namespace Android.Content
@@ -19,9 +19,9 @@ namespace Android.Content
         public string Action { get; }
         public Android.Net.Uri Data { get; private set; }
         public string Type { get; private set; }
-        public List<string> Categories { get; } = new List<string>();
 
-        public Intent AddCategory(string category) { Categories.Add(category); return this; }
+        // The host's picker offers only openable files, so the category changes nothing here.
+        public Intent AddCategory(string category) => this;
 
         public Intent SetType(string type) { Type = type; return this; }
 

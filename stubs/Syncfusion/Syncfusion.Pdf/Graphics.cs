@@ -160,7 +160,7 @@ namespace Syncfusion.Pdf.Graphics
 
     public enum PdfTextAlignment { Left, Right }
 
-    public enum PdfVerticalAlignment { Top, Middle }
+    public enum PdfVerticalAlignment { Middle }
 
     public class PdfStringFormat
     {
@@ -170,7 +170,7 @@ namespace Syncfusion.Pdf.Graphics
             X = new XStringFormat
             {
                 Alignment = alignment == PdfTextAlignment.Left ? XStringAlignment.Near : XStringAlignment.Far,
-                LineAlignment = lineAlignment == PdfVerticalAlignment.Top ? XLineAlignment.Near : XLineAlignment.Center
+                LineAlignment = XLineAlignment.Center
             };
         }
     }
@@ -191,5 +191,5 @@ namespace Syncfusion.Pdf.Graphics
         public RectangleF Bounds { get; }
     }
 
-    public enum PdfLayoutType { Paginate, OnePage }
+    public enum PdfLayoutType { Paginate }
 }

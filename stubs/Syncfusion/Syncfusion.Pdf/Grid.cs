@@ -12,17 +12,14 @@ namespace Syncfusion.Pdf.Grid
     public class PdfGrid
     {
         readonly List<PdfGridRow> rows = new List<PdfGridRow>();
-        object dataSource;
 
         public List<PdfGridRow> Headers { get; } = new List<PdfGridRow>();
 
         // One header row with the property names, then one row per item with the property values.
         public object DataSource
         {
-            get => dataSource;
             set
             {
-                dataSource = value;
                 var items = ((IEnumerable)value).Cast<object>().ToList();
                 var type = items.FirstOrDefault()?.GetType() ?? value.GetType().GetGenericArguments().FirstOrDefault() ?? typeof(object);
                 var props = type.GetProperties().Where(p => p.CanRead && p.GetIndexParameters().Length == 0).ToList();

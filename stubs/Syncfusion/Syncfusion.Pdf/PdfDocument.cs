@@ -7,7 +7,7 @@ using Core = PdfSharpCore.Pdf;
 
 namespace Syncfusion.Pdf
 {
-    public enum PdfPageOrientation { Portrait, Landscape }
+    public enum PdfPageOrientation { Portrait }
 
     public class PdfMargins
     {
@@ -47,7 +47,6 @@ namespace Syncfusion.Pdf
         {
             var core = document.Doc.AddPage();
             core.Size = PageSize.A4;
-            core.Orientation = document.PageSettings.Orientation == PdfPageOrientation.Landscape ? PageOrientation.Landscape : PageOrientation.Portrait;
             var page = new PdfPage(document, core, document.PageSettings.Margins.All);
             List.Add(page);
             return page;

@@ -8,11 +8,11 @@ namespace Syncfusion.SfChart.XForms
 {
     public class ChartColorCollection : List<Color> { }
 
-    public enum ChartColorPalette { Metro, Custom }
+    public enum ChartColorPalette { Custom }
 
     public class ChartColorModel : BindableObject
     {
-        public static readonly BindableProperty PaletteProperty = BindableProperty.Create(nameof(Palette), typeof(ChartColorPalette), typeof(ChartColorModel), ChartColorPalette.Metro);
+        public static readonly BindableProperty PaletteProperty = BindableProperty.Create(nameof(Palette), typeof(ChartColorPalette), typeof(ChartColorModel));
         public static readonly BindableProperty CustomBrushesProperty = BindableProperty.Create(nameof(CustomBrushes), typeof(ChartColorCollection), typeof(ChartColorModel));
         public ChartColorPalette Palette { get => (ChartColorPalette)GetValue(PaletteProperty); set => SetValue(PaletteProperty, value); }
         public ChartColorCollection CustomBrushes { get => (ChartColorCollection)GetValue(CustomBrushesProperty); set => SetValue(CustomBrushesProperty, value); }

@@ -12,12 +12,7 @@ namespace SciR.SqliteDatabase.LocalDatasource
     /// </summary>
     public class ApplicationLocalDatasource : IApplicationLocalDatasource
     {
-        private async Task<SQLiteAsyncConnection> Db()
-        {
-            var ctx = DependencyService.Get<DbContext>();
-            await ctx.InitAsync().ConfigureAwait(false);
-            return ctx.Connection;
-        }
+        private Task<SQLiteAsyncConnection> Db() => DependencyService.Get<DbContext>().GetConnectionAsync();
 
         public async Task<List<UniversalApplication>> GetAllAsListAsync()
         {

@@ -11,12 +11,7 @@ namespace SciR.SqliteDatabase.LocalDatasource
     /// </summary>
     public class SampleLocalDatasource : ISampleLocalDatasource
     {
-        private async Task<SQLiteAsyncConnection> Db()
-        {
-            var ctx = DependencyService.Get<DbContext>();
-            await ctx.InitAsync().ConfigureAwait(false);
-            return ctx.Connection;
-        }
+        private Task<SQLiteAsyncConnection> Db() => DependencyService.Get<DbContext>().GetConnectionAsync();
 
         public async Task<List<SampleData>> GetAllAsListAsync()
         {
