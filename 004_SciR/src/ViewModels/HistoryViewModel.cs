@@ -45,13 +45,12 @@ namespace SciR.ViewModels
             {
                 IsBusy = true;
                 await Task.Run(() => ExportReports.WriteLiteDBofAnaliseToExcel());
-                // IsBusy is cleared only on success. If the export throws, it stays set and
-                // ExecuteLoadItemsCommand skips loads from then on.
                 IsBusy = false;
             }
             catch (Exception ex)
             {
                 App.TrackException(ex);
+                IsBusy = false;
             }
         }
 
