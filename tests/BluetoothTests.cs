@@ -12,6 +12,7 @@ using ZALRONEX.Spectrometer.OnSiteW.MicroNIRHelperLib.Enumerations;
 using Modes = ZALRONEX.Spectrometer.OnSiteW.MobileMicroNIRSpectrometer.AcquisitionModes;
 
 // The spectrometer over Bluetooth: SDK -> BluetoothPacketTransceiver -> AndroidBluetoothManager -> radio and instrument stand-ins.
+[Collection("App")]   // not alongside the app: the radio has one simulated peripheral, taken by the latest connection
 public class BluetoothTests
 {
     static readonly TimeSpan Wait = TimeSpan.FromSeconds(5);

@@ -26,7 +26,8 @@ namespace Xamarin.Forms.Platform.Android
                 else page = (page as IPageContainer<Page>)?.CurrentPage;
             }
             foreach (var page in shown.Except(pages)) page.SendDisappearing();
-            foreach (var page in pages) page.SendAppearing();
+            // A shown page has its renderer, so its alerts go out (until then Forms holds them back).
+            foreach (var page in pages) { page.IsPlatformEnabled = true; page.SendAppearing(); }
             shown = pages;
         }
     }

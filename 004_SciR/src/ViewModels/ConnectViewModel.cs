@@ -81,7 +81,8 @@ namespace SciR.ViewModels
             manager.ClearDiscoveredPeripherals();
             if (App.Singleton.ConnectionManager.Peripheral != null)
             {
-                manager.DisconnectFromPeripheral(App.Singleton.ConnectionManager.Peripheral);
+                // Stop disconnects after setting its stop flag; a disconnect sent before it would be
+                // taken for a dropped link and reconnected.
                 await App.Singleton.ConnectionManager.Stop();
             }
 

@@ -37,6 +37,8 @@ namespace SciR.Views
                 // SelectedItem is null when the selection is cleared, and then nothing happens.
                 if (pr != null)
                 {
+                    // Cleared so the same row can be picked again when the user comes back.
+                    lvPeripherals.SelectedItem = null;
                     (BindingContext as ConnectViewModel).LinkPeripheral(pr);
                     // Pop this page before pushing MainPage.Connect, so the picker does not stay
                     // on the back stack under the main view.
