@@ -5,5 +5,4 @@ cd "$(dirname "$0")"
 dotnet build stubs/AndroidHost/AndroidHost.csproj -c Debug -v q -nologo -clp:NoSummary >&2
 # The device folder is HOME; .NET puts MyDocuments (the app's databases) at HOME/Documents when that folder exists.
 mkdir -p device/Documents
-HOST=(env HOME="$PWD/device" dotnet stubs/AndroidHost/bin/Debug/net10.0/AndroidHost.dll)
-if [ -f stubs/services.sh ]; then stubs/services.sh "${HOST[@]}"; else "${HOST[@]}"; fi
+stubs/services.sh env HOME="$PWD/device" dotnet stubs/AndroidHost/bin/Debug/net10.0/AndroidHost.dll

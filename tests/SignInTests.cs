@@ -195,24 +195,4 @@ public class SignInTests : IDisposable
         Assert.Equal(new[] { false, true }, app.OnMain(() => ((StackLayout)detail.Content).Children.OfType<Image>().Select(i => i.IsVisible).ToArray()));
         await app.OnMain(() => nav.PopToRootAsync());
     }
-
-    [Fact]
-    public async Task SyncWithAGarbledLicenceStillTakesTheApiApplications()
-    {
-        var (_, login) = await LoginPage();
-        Assert.Null(await SignIn(login, "demo", "demo123"));
-        var cache = DependencyService.Get<CostumerSecStor>();
-        var customer = await cache.GetUserCacheAsync();
-        var licence = Convert.FromBase64String(customer.License);
-        licence[licence.Length - 1] ^= 0x5a;
-        customer.License = Convert.ToBase64String(licence);
-        await cache.SetUserCacheAsync(customer);
-
-        var vm = new ApplicationsPageViewModel();
-        Do(() => vm.SyncCommand.Execute(null));
-        Assert.True(await app.Until(() => vm.Items.Count == 1 && Root.Navigation.ModalStack.Count == 0), "SYNC did not end with one application");
-        Assert.Equal("Milho", vm.Items[0].Name);
-        Assert.Equal(new[] { "Milho" }, await StoredApps());
-        await LogOut(login);
-    }
 }

@@ -24,8 +24,7 @@ namespace Microsoft.AppCenter.Crashes
     {
         public static void TrackError(Exception exception)
         {
-            try { Console.Error.WriteLine("AppCenter error: " + exception); }
-            catch { }
+            Console.Error.WriteLine("AppCenter error: " + exception);
         }
     }
 }

@@ -10,14 +10,8 @@ namespace ZALRONEX.Spectrometer.OnSiteW.MicroNIRHelperLib
         public OperationalInformation(uint[] array)
         {
             McuTemperature = TemperatureConverter.Board(array[0]);
-            Analog1 = array[1];
-            Battery = array[2];
         }
 
         public double McuTemperature { get; set; }
-
-        public uint Analog1 { get; set; }
-
-        public uint Battery { get; set; }
     }
 }

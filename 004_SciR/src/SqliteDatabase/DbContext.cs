@@ -14,21 +14,20 @@ namespace SciR.SqliteDatabase
     {
         private const string DbFileName = "SciR.db3";
 
+        private readonly SQLiteAsyncConnection connection;
         private readonly Lazy<Task> init;
 
         public DbContext()
         {
             GetDbDir = DependencyService.Get<IHelper>().GetFilePath(DbFileName);
-            Connection = new SQLiteAsyncConnection(GetDbDir);
-            init = new Lazy<Task>(() => Connection.CreateTablesAsync<SampleData, UniversalApplication, ScanConfigs>());
+            connection = new SQLiteAsyncConnection(GetDbDir);
+            init = new Lazy<Task>(() => connection.CreateTablesAsync<SampleData, UniversalApplication, ScanConfigs>());
         }
 
         /// <summary>
         /// Full path of the database file.
         /// </summary>
         public string GetDbDir { get; }
-
-        public SQLiteAsyncConnection Connection { get; }
 
         /// <summary>
         /// Creates the tables once; the datasources await it before each use.
@@ -41,7 +40,7 @@ namespace SciR.SqliteDatabase
         public async Task<SQLiteAsyncConnection> GetConnectionAsync()
         {
             await InitAsync().ConfigureAwait(false);
-            return Connection;
+            return connection;
         }
     }
 }

@@ -71,9 +71,8 @@ namespace SciR.ViewModels
         {
             try
             {
-                var db = DependencyService.Get<DbContext>();
-                await db.InitAsync();
-                ScanConfigs = await db.Connection.Table<ScanConfigs>().FirstOrDefaultAsync() ?? new ScanConfigs { ScansCount = 1 };
+                var db = await DependencyService.Get<DbContext>().GetConnectionAsync();
+                ScanConfigs = await db.Table<ScanConfigs>().FirstOrDefaultAsync() ?? new ScanConfigs { ScansCount = 1 };
             }
             catch (Exception ex)
             {
