@@ -144,7 +144,8 @@ namespace SciR
         private void OnBluetoothManagerPeripheralDiscovered(IBlePeripheral p)
         {
             // The sender type is IBlePeripheral, so subscribers must use that type to receive it.
-            MessagingCenter.Send(p, MessageIds.PeripheralDiscovered);
+            // Scan results come on the Bluetooth thread; subscribers change on the main thread.
+            Device.BeginInvokeOnMainThread(() => MessagingCenter.Send(p, MessageIds.PeripheralDiscovered));
         }
     }
 }

@@ -38,8 +38,7 @@ namespace SciR.ViewModels
 
         /// <summary>
         /// Subscribes before the scan starts, and clears the peripherals the app's own scan already
-        /// reported, so they are reported again to this list. Discoveries are handled on the main
-        /// thread. Scanning stops after unsubscribing.
+        /// reported, so they are reported again to this list. Scanning stops after unsubscribing.
         /// </summary>
         internal void EnablePeripheralScan(bool enable)
         {
@@ -47,7 +46,7 @@ namespace SciR.ViewModels
             {
                     if (enable)
                     {
-                        MessagingCenter.Subscribe<IBlePeripheral>(this, MessageIds.PeripheralDiscovered, p => Device.BeginInvokeOnMainThread(() => HandlePeripheralDiscovered(p)));
+                        MessagingCenter.Subscribe<IBlePeripheral>(this, MessageIds.PeripheralDiscovered, HandlePeripheralDiscovered);
                         DependencyService.Get<IBluetoothManager>().ClearDiscoveredPeripherals();
                     }
                     else
