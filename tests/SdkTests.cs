@@ -141,6 +141,30 @@ public class SdkTests
         Assert.Equal(sample.PixelRawCounts.Select(x => x / 2.0), s.SpectrometerData.Virtualizer.Calculate(sample));
     }
 
+    [Fact]
+    public async Task RecordAssignedAfterZeroAndReferenceVirtualizesThemAgain()
+    {
+        using var s = new Spectrometer();
+        await s.InitializeAsync(null);
+        s.IntegrationTime = s.CalibrationInformation.NominalIntegrationTime;
+        await s.AcquireAsync(Modes.ZeroOnDemand);
+        await s.AcquireAsync(Modes.ReferenceOnDemand);
+        var record = new CalibrationRecord
+        {
+            SerialNumber = "M1-0000002", Simulation = false, TBNN = Rows(0), TBND = Rows(2),
+            NativeWavelengthList = WavelengthGenerator.NativeWavelengthList(908.123, 1699.123),
+        }.Create();
+        var d = s.SpectrometerData;
+        d.AssignCalibrationRecord("M1-0000002", record, s.CalibrationInformation.NominalIntegrationTime);
+
+        var spectra = new List<AbsorbanceSpectraEventArgs>();
+        s.AbsorbanceSpectraChanged += (o, e) => spectra.Add(e);
+        await s.AcquireAsync(Modes.SampleOnDemand);
+        // All three scans halved alike: the ratio, and so the absorbance, is that of the raw counts.
+        var a = Assert.Single(spectra);
+        Assert.Equal(-Math.Log10((d.Sample.PixelRawCounts[0] - (double)d.Zero.PixelRawCounts[0]) / (d.Reference.PixelRawCounts[0] - (double)d.Zero.PixelRawCounts[0])), a.Absorbance[0], 2);
+    }
+
     // --- Helpers the jobs rest on ---
 
     [Fact]

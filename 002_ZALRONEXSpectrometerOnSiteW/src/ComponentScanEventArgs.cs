@@ -15,14 +15,12 @@ namespace ZALRONEX.Spectrometer.OnSiteW
     }
 
     /// <summary>
-    /// The base copy is then replaced by the source's own instances, so this object shares its
-    /// spectra and wavelength list with e.
+    /// Keeps the base class's copies, so handlers that change the spectra or wavelength list do
+    /// not change e.
     /// </summary>
     public ComponentScanEventArgs(ComponentScanBasicEventArgs e, string serialNumber, bool saturated)
       : base(e)
     {
-      ComponentSpectraData = e.ComponentSpectraData;
-      Wavelengths = e.Wavelengths;
       IsSaturated = saturated;
       FactorySerialNumber = serialNumber;
     }

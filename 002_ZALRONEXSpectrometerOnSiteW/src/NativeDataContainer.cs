@@ -78,13 +78,18 @@ namespace ZALRONEX.Spectrometer.OnSiteW
             NativeWavelengthList = cr.NativeWavelengthList;
 
             // The V2 virtualizer is used only when the record carries both tables. Otherwise the
-            // earlier virtualizer stays in place, so scans keep their raw counts.
+            // earlier virtualizer stays in place, so scans keep their raw counts. Scans already
+            // stored are virtualized again, so they match the scans that follow.
             if (cr.TBNN != null && cr.TBND != null)
             {
                 virtualizer = new VirtualScan.V2.Virtualizer();
                 virtualizer.NominalIntegrationTimeUs = nominalIntegrationTimeUs;
                 ((VirtualScan.V2.Virtualizer)virtualizer).TBNN = cr.TBNN;
                 ((VirtualScan.V2.Virtualizer)virtualizer).TBND = cr.TBND;
+                if (zsd != null) vz = virtualizer.Calculate(zsd);
+                if (rsd != null) vr = virtualizer.Calculate(rsd);
+                if (ssd != null) vs = virtualizer.Calculate(ssd);
+                if (fsd != null) vf = virtualizer.Calculate(fsd);
             }
             // A simulated record still loads wavelengths and tables, but the state is set to
             // NotCalibrated.

@@ -143,7 +143,14 @@ namespace ZALRONEX.Spectrometer.OnSiteW
                     break;
                 }
 
-                _packetAvailableEvent.WaitOne();
+                try
+                {
+                    _packetAvailableEvent.WaitOne();
+                }
+                catch (Exception) when (_shuttingDown)
+                {
+                    // Close disposed the event after the check above; the loop now ends.
+                }
             }
 
             return packet;
@@ -181,8 +188,12 @@ namespace ZALRONEX.Spectrometer.OnSiteW
                         }
                     }
                 }
-                catch (Exception)
+                catch (Exception exception)
                 {
+                    // Reported, and the queue is signalled again so packets behind the failed one
+                    // are still drained.
+                    logger.Error(exception, "Packet dispatch failed");
+                    _rawPacketQueuedEvent.Set();
                 }
             }
         }
@@ -202,6 +213,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
 
         private void OnPacketDropped()
         {
+            TotalPacketsDropped++;
             if (PacketDropped != null)
             {
                 PacketDropped(this, EventArgs.Empty);

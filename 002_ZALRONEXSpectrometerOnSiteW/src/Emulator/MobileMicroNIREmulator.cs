@@ -96,17 +96,6 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Emulator
         public void BeginAutonomousAcquisitions(UInt32 integrationTimeUsec, UInt32 replicateCount,
             byte scantype, byte flags, Action<byte[]> autonomousPacketHandler)
         {
-            _it = integrationTimeUsec;
-            _rep = replicateCount;
-            _scantype = scantype;
-            // With AutoZero set, packets alternate between zero and sample data, and setting
-            // _dozero equal to _autozero makes the first packet of the series a zero packet.
-            _autozero = EnumTesters.IsAllCompositeCommandFlagSet(flags, CompositeCommandFlags.AutoZero);
-            _dozero = _autozero;
-            // The mode fields are written before the argument and state checks, so a call that
-            // throws still leaves them changed.
-            source = AcquisitionRequestSources.BeginAutonomousScanSource;
-
             if (autonomousPacketHandler == null)
             {
                 throw (new System.ArgumentNullException("autonomousPacketHandler"));
@@ -118,6 +107,17 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Emulator
             {
                 throw (new System.InvalidOperationException("acquisition in progress - forgot to call EndAutonomousAcquisitions?"));
             }
+
+            // The mode fields are written after the argument and state checks, so a call that
+            // throws leaves the running series' settings alone.
+            _it = integrationTimeUsec;
+            _rep = replicateCount;
+            _scantype = scantype;
+            // With AutoZero set, packets alternate between zero and sample data, and setting
+            // _dozero equal to _autozero makes the first packet of the series a zero packet.
+            _autozero = EnumTesters.IsAllCompositeCommandFlagSet(flags, CompositeCommandFlags.AutoZero);
+            _dozero = _autozero;
+            source = AcquisitionRequestSources.BeginAutonomousScanSource;
 
             _autonomousPacketHandler = autonomousPacketHandler;
             _cancelTokenSource = new CancellationTokenSource();
@@ -144,11 +144,12 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Emulator
 
                         // Both are checked again after the wait, so no packet reaches the handler
                         // once EndAutonomousAcquisitions has run.
-                        if (!token.IsCancellationRequested && _autonomousPacketHandler != null)
+                        var handler = _autonomousPacketHandler;
+                        if (!token.IsCancellationRequested && handler != null)
                         {
                             IncrementCounters();
                             var packet = GetEmulationData();
-                            _autonomousPacketHandler(packet);
+                            handler(packet);
                         }
                     }
 
