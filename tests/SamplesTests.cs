@@ -63,7 +63,7 @@ public class SamplesTests
     static IEnumerable<string> Labels(Element e) => (e is Label l ? new[] { l.Text } : new string[0]).Concat(e.LogicalChildren.SelectMany(Labels));
 
     // The location of the XLSX export for a given minute, built as the export builds it.
-    string XlsxPath(DateTime t) => Path.Combine(app.Home, "Documents") + "\\Dados_Analisados\\" + ExportReports.ReplaceWhitespace($"MicroNIR{t.Day}-{t:MMM}-{t.Year}{t.Hour}-{t.Minute}.xlsx", "");
+    string XlsxPath(DateTime t) => Path.Combine(app.Home, "Documents", "Dados_Analisados", ExportReports.ReplaceWhitespace($"MicroNIR{t.Day}-{t:MMM}-{t.Year}{t.Hour}-{t.Minute}.xlsx", ""));
 
     // Plays Android's part for started activities: records them and answers the document picker with a Download file.
     async Task WithActivities(Func<Task> body)
@@ -96,7 +96,9 @@ public class SamplesTests
     [Fact]
     public async Task SampleDetailShowsTheSampleAndSharesItsPdfReport()
     {
-        await Reset(Sample("Milho 2", 2));
+        var sample = Sample("Milho 2", 2);
+        sample.Comment = "lote 7\nsilo 2\nsafra 24\numidade alta\nsecador 3\nfim";
+        await Reset(sample);
         var nav = await OpenHistory();
         Assert.True(await app.Until(() => Rows(nav) == "Milho 2"));
         app.OnMain(() => List(nav).SelectedItem = List(nav).ItemsSource.Cast<object>().First());
@@ -121,6 +123,9 @@ public class SamplesTests
         foreach (var line in new[] { "User: Ana Souza", "E-mail: ana@demo-farms.example", "Company: Demo Farms", "Site: Field 7", "SAMPLE INFO", "Sample name: Milho 2",
                                      "Date: 02/07/2024 10:00:00", "Serial: M1-00042", "Application/Type: Milho", "PREDICTED PARAMETERS", "Umidade: 62" })
             Assert.Contains(line, text);
+        // The PREDICTED PARAMETERS bar comes below the whole comment.
+        var words = doc.GetPage(1).GetWords().ToList();
+        Assert.True(words.Single(w => w.Text == "PREDICTED").BoundingBox.Top < words.Single(w => w.Text == "fim").BoundingBox.Bottom);
     }
 
     [Fact]
@@ -175,7 +180,7 @@ public class SamplesTests
         TableStorageService.loggedInCustomer = customer;
         try
         {
-            await Reset(Sample("Milho 1", 1), Sample(null, 5));
+            await Reset(Sample("Milho #1", 1), Sample(null, 5));
             var root = app.OnMain(() => (MainPage)Xamarin.Forms.Application.Current.MainPage);
             await app.OnMain(() => root.NavigateFromMenu((int)MenuItemType.Login));
             var login = app.OnMain(() => (LoginViewModel)((NavigationPage)root.Detail).RootPage.BindingContext);
@@ -188,7 +193,8 @@ public class SamplesTests
 
         var readings = CloudStorageAccount.Parse(new Aes256().Decrip(customer.License)).CreateCloudTableClient().GetTableReference("readings");
         DynamicTableEntity Row(string rowKey) => (DynamicTableEntity)readings.Execute(TableOperation.Retrieve("Demo Farms Field 7 demo", rowKey)).Result;
-        Assert.Equal("Milho 1", Row("Milho Milho 1 01072024 100000")?.Properties["Name"].StringValue);
+        // '#' is not allowed in keys and is left out of them.
+        Assert.Equal("Milho #1", Row("Milho Milho 1 01072024 100000")?.Properties["Name"].StringValue);
         Assert.Equal("SampleName 05/07/2024 10:00:00", Row("Milho SampleName 05072024 100000 05072024 100000")?.Properties["Name"].StringValue);
     }
 }

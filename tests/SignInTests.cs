@@ -1,8 +1,10 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Android.OS;
 using LiteDB;
 using SciR.Classes;
 using SciR.Models;
@@ -79,7 +81,13 @@ public class SignInTests : IDisposable
     public async Task DemoLoginShowsTheWelcomeAndStoresTheApplicationsOfAzuriteAndTheApi()
     {
         var (page, vm) = await LoginPage();
-        Assert.Null(await SignIn(vm, "demo", "demo123"));
+        // What the page binds to changes on the main thread only.
+        var offMain = new List<string>();
+        PropertyChangedEventHandler changed = (s, e) => { if (!Looper.MainLooper.IsCurrentThread) offMain.Add(e.PropertyName); };
+        vm.PropertyChanged += changed;
+        try { Assert.Null(await SignIn(vm, "demo", "demo123")); }
+        finally { vm.PropertyChanged -= changed; }
+        Assert.Empty(offMain);
         Assert.Equal(ScirResources.welcomeText + "Ana Souza!", app.OnMain(() => page.Title));
         Assert.False(vm.LogInFormVisible);
         Assert.Equal(new[] { "Ana Souza", "Demo Farms", "Field 7" }, new[] { vm.UserName, vm.UserCompany, vm.UserSite });
@@ -101,6 +109,18 @@ public class SignInTests : IDisposable
             Assert.Equal(ScirResources.loginText, app.OnMain(() => page.Title));
             Assert.Null(TableStorageService.loggedInCustomer);
         }
+
+        // A sign-in that fails on the way (an unreadable old sample store) alerts too and closes its loading dialog.
+        var store = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), "Demo Farms-demo-database.db");
+        var flags = DependencyService.Get<DbMigrationSharedPreferences>();
+        File.WriteAllText(store, new string('x', 9000));
+        flags.SetSamplesMigrated(false);
+        try
+        {
+            Assert.Equal(ScirResources.loginFailedText, await SignIn(vm, "demo", "demo123"));
+            Assert.False(vm.UserLogged);
+        }
+        finally { File.Delete(store); flags.SetSamplesMigrated(true); TableStorageService.loggedInCustomer = null; }
     }
 
     [Fact]
@@ -137,12 +157,21 @@ public class SignInTests : IDisposable
         flags.SetUserLoginCacheMigrated(false); flags.SetApplicationsMigrated(false); flags.SetSamplesMigrated(false);
 
         // Each restart makes the Login page afresh, as MainPage does at the start.
+        // A listener of the static change event hears the cached sign-in.
         async Task<LoginViewModel> Restart()
         {
             TableStorageService.loggedInCustomer = null;
-            var vm = app.OnMain(() => (LoginViewModel)new LoginPage().BindingContext);
-            Assert.True(await app.Until(() => vm.UserLogged && vm.UserName == "Ana Souza"), "not signed in without typing");
-            return vm;
+            string heard = null;
+            PropertyChangedEventHandler listener = (s, e) => heard = e.PropertyName;
+            LoginViewModel.iPropertyChanged += listener;
+            try
+            {
+                var vm = app.OnMain(() => (LoginViewModel)new LoginPage().BindingContext);
+                Assert.True(await app.Until(() => vm.UserLogged && vm.UserName == "Ana Souza"), "not signed in without typing");
+                Assert.Equal("UserLogged", heard);
+                return vm;
+            }
+            finally { LoginViewModel.iPropertyChanged -= listener; }
         }
         await Restart();
         Assert.True(flags.GetUserLoginCacheMigrated() && flags.GetApplicationsMigrated() && flags.GetSamplesMigrated());

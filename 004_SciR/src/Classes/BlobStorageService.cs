@@ -73,6 +73,8 @@ namespace SciR.Classes
             catch (Microsoft.WindowsAzure.Storage.StorageException e)
             {
                 Console.WriteLine(e.Message);
+                // Passed on, so GetCustomerApplications reports that no application was loaded.
+                throw;
             }
         }
         /// <summary>
@@ -108,11 +110,11 @@ namespace SciR.Classes
                         }
 
                     }
-                    // The same app instance is added once per result page.
-                    customerApplications.Add(app);
                     continuationToken = resultSegment.ContinuationToken;
 
                 } while (continuationToken != null);
+                // The app is added once, with the models of every result page.
+                customerApplications.Add(app);
                 // Saves locally only when the logged-in customer has a non-empty ContainerName.
                 // The loggedInCustomer field comes from the static TableStorageService import.
                 if(customerApplications.Count > 0 && loggedInCustomer.ContainerName.Length != 0)
@@ -161,8 +163,8 @@ namespace SciR.Classes
                     // the name used when the local database was created.
                     string localFile = System.IO.Path.Combine(localDatabaseFolder, localDatabaseName + "-database.db");
 
-                    // The full local path is used as the blob name as well as the source file.
-                    await container.GetBlockBlobReference(localFile).UploadFromFileAsync(localFile).ConfigureAwait(false);
+                    // The blob is named after the database file; the full local path is the source.
+                    await container.GetBlockBlobReference(System.IO.Path.GetFileName(localFile)).UploadFromFileAsync(localFile).ConfigureAwait(false);
 
                 }
 

@@ -96,6 +96,8 @@ namespace SciR.Classes
             }
             catch (Exception ex)
             {
+                // A faulted task is dropped too, so Start can connect again.
+                _connectionTask = null;
                 App.TrackException(ex);
             }
         }
@@ -177,12 +179,22 @@ namespace SciR.Classes
 
         private void SetConnectionState(ConnectionStates newState)
         {
-            // Setting the same state again raises neither the event nor ConnectionStateChanged.
-            if (_connectionState != newState)
+            lock (_syncObj)
             {
-                _connectionState = newState;
-                _stateChangedEvent.Set();
-                OnConnectionStateChanged(newState);
+                // Once a stop is requested any state but Idle, the one a stopped task ends in,
+                // becomes ShuttingDown, so the task cannot step over the stop.
+                if (_stopRequested && newState != ConnectionStates.Idle)
+                {
+                    newState = ConnectionStates.ShuttingDown;
+                }
+
+                // Setting the same state again raises neither the event nor ConnectionStateChanged.
+                if (_connectionState != newState)
+                {
+                    _connectionState = newState;
+                    _stateChangedEvent.Set();
+                    OnConnectionStateChanged(newState);
+                }
             }
         }
 

@@ -472,10 +472,9 @@ namespace SciR.Classes
 
             //add predicted parameters title area
             PdfBrush predictBrush = new PdfSolidBrush(new PdfColor(33, 33, 33));
-            // This bar's position counts from the SAMPLE INFO bar, not from the height of the
-            // sample text drawn below it. With the offsets used here the bars sit at y 168, 288
-            // and 438, whatever the text holds.
-            initBounds = new RectangleF(0, initBounds.Bottom + 120, graphics.ClientSize.Width, 30);
+            // This bar sits 120 points below the SAMPLE INFO bar (the bars at y 168, 288 and 438),
+            // or lower where the sample text runs past that, so it never covers the text.
+            initBounds = new RectangleF(0, Math.Max(initBounds.Bottom + 120, result.Bounds.Bottom + 10), graphics.ClientSize.Width, 30);
             graphics.DrawRectangle(predictBrush, initBounds);
             result = new PdfTextElement("PREDICTED PARAMETERS ", boldFont) { Brush = PdfBrushes.White }.Draw(page, new PointF(10, initBounds.Top + 8));
 
@@ -651,7 +650,7 @@ namespace SciR.Classes
                 {
                     Directory.CreateDirectory(folderPath);
                 }
-                var reportPath = folderPath + "\\Dados_Analisados\\";
+                var reportPath = System.IO.Path.Combine(folderPath, "Dados_Analisados") + System.IO.Path.DirectorySeparatorChar;
 
                 if (!Directory.Exists(reportPath))
                 {

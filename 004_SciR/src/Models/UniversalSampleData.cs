@@ -13,9 +13,9 @@ namespace SciR.Models
     {
         public UniversalSampleData(TableStorageService.CustomerEntity customer, SampleData sample)
         {
-            // Strips \ / : * ? " < > | from each key part, because Table storage rejects some of
+            // Strips \ / : * ? " < > | # from each key part, because Table storage rejects some of
             // these in keys. Example: "a/b:c" becomes "abc". Parts are joined with single spaces.
-            Regex regex = new Regex(@"[\\/:*?""<>|]");
+            Regex regex = new Regex(@"[\\/:*?""<>|#]");
             PartitionKey = regex.Replace(customer.Company, "") + " " + regex.Replace(customer.Site, "") + " " + regex.Replace(customer.PartitionKey, "");
             // Name and DateTime must be non-null here, or Replace throws.
             RowKey = regex.Replace(sample.Type.ToString(), "") + " " + regex.Replace(sample.Name, "") + " " + regex.Replace(sample.DateTime, "");

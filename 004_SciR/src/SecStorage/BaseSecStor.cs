@@ -73,6 +73,13 @@ namespace SciR.SecStorage
 
             try
             {
+                // Secure storage takes no null: a null value removes the key, so no older value
+                // is read back in its place.
+                if (value == null)
+                {
+                    SecureStorage.Remove(key);
+                    return;
+                }
                 await SecureStorage.SetAsync(key, value);
             }
             catch (Exception ex)

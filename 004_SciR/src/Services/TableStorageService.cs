@@ -89,8 +89,9 @@ namespace SciR.Services
             public int id { get; set; }
             public string License { get; set; }
             public string ContainerName { get; set; }
-            public string LogIn { get; set; }
-            public string Password { get; set; }
+            // The keys are the login and the password, kept in step as they are set.
+            public string LogIn { get { return PartitionKey; } set { PartitionKey = value; } }
+            public string Password { get { return RowKey; } set { RowKey = value; } }
             public string Name { get; set; }
             public string Company { get; set; }
             public string Site { get; set; }

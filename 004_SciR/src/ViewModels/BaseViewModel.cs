@@ -133,14 +133,16 @@ namespace SciR.ViewModels
                 }
                 return true;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
-                // If the check throws, a request is posted to the main thread without being
-                // awaited, and the method reports true whatever the user chooses.
+                // If the check throws, the error is tracked, a request is posted to the main
+                // thread without being awaited, and the method reports the permission as not
+                // granted.
+                App.TrackException(ex);
                 Device.BeginInvokeOnMainThread(async () => {
                    await Xamarin.Essentials.Permissions.RequestAsync<TPermission>();
                 });
-                return true;
+                return false;
             }
         }
 

@@ -129,7 +129,8 @@ namespace SciR.ViewModels
 
                     if (!anyPeriph)
                     {
-                        DiscoveredPeripherals.Clear();
+                        // The bound list is changed on the main thread, like its other changes.
+                        Device.BeginInvokeOnMainThread(() => DiscoveredPeripherals.Clear());
                     }
 
                     System.Threading.Thread.Sleep(5000);

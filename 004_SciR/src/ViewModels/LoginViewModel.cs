@@ -179,6 +179,7 @@ namespace SciR.ViewModels
         /// </summary>
         private async Task LogIn(string user, string pass)
         {
+            IMaterialModalPage loadingDialog = null;
             try
             {
                 bool cacheuser = await checkCacheUser();
@@ -198,11 +199,11 @@ namespace SciR.ViewModels
                     {
                         conPro = "\n[Wi-Fi]";
                     }
-                    IMaterialModalPage loadingDialog = await MaterialDialog.Instance.LoadingDialogAsync(message: ScirResources.validatingAccountText + conPro);
+                    loadingDialog = await MaterialDialog.Instance.LoadingDialogAsync(message: ScirResources.validatingAccountText + conPro);
 
                     var cloudService = new TableStorageService();
                     var customer = new TableStorageService.CustomerEntity();
-                    customer = await cloudService.GetUser(user, pass).ConfigureAwait(false);
+                    customer = await cloudService.GetUser(user, pass);
                     if (customer != null)
                     {
 
@@ -210,7 +211,7 @@ namespace SciR.ViewModels
                         // both read loggedInCustomer.
                         TableStorageService.loggedInCustomer = customer;
 
-                        await CheckMigrationToSQLiteAsync().ConfigureAwait(false);
+                        await CheckMigrationToSQLiteAsync();
 
                         await loadingDialog.DismissAsync();
 
@@ -221,12 +222,12 @@ namespace SciR.ViewModels
 
                         // Clears the local application stores and downloads the licensed set, so
                         // readyApps below only reflects the fresh download.
-                        await LoadCustomerApplications(customer).ConfigureAwait(false);
+                        await LoadCustomerApplications(customer);
 
                         var tableApp = new TableStorageService();
 
 
-                        await tableApp.GetCustomerCloudApplications(user, pass).ConfigureAwait(false);
+                        await tableApp.GetCustomerCloudApplications(user, pass);
 
                         App app = App.Singleton;
                         app.readyApps = await DependencyService.Get<IApplicationLocalDatasource>().GetAllAsListAsync();
@@ -236,7 +237,7 @@ namespace SciR.ViewModels
 
                         customer.Password = pass;
 
-                        await DependencyService.Get<CostumerSecStor>().SetUserCacheAsync(customer).ConfigureAwait(false);
+                        await DependencyService.Get<CostumerSecStor>().SetUserCacheAsync(customer);
 
                         // Cached sign-ins are read from secure storage once this flag is true.
                         // Setting it here means the next checkCacheUser never falls back to the
@@ -275,8 +276,12 @@ namespace SciR.ViewModels
             catch (Exception ex)
             {
                 // Any failure in the sequence, including network or storage errors, is reported to
-                // the user as a failed sign-in.
+                // the user as a failed sign-in, and the open loading dialog is closed.
                 App.TrackException(ex);
+                if (loadingDialog != null)
+                {
+                    await loadingDialog.DismissAsync();
+                }
 
                 App.Singleton.MainPage.DisplayAlert(ScirResources.notificationText, ScirResources.loginFailedText, "OK");
             }
@@ -322,6 +327,11 @@ namespace SciR.ViewModels
                             {
                                 Console.WriteLine(fneEx);
                             }
+                            catch (Exception ex)
+                            {
+                                // No fix in time (cancelled) or no permission: no location.
+                                Console.WriteLine(ex);
+                            }
                            
                         });
 
@@ -365,6 +375,11 @@ namespace SciR.ViewModels
                             catch (FeatureNotEnabledException fneEx)
                             {
                                 Console.WriteLine(fneEx);
+                            }
+                            catch (Exception ex)
+                            {
+                                // No fix in time (cancelled) or no permission: no location.
+                                Console.WriteLine(ex);
                             }
                         });
 
@@ -597,12 +612,18 @@ namespace SciR.ViewModels
                        IMaterialModalPage loadingDialog = await MaterialDialog.Instance.LoadingDialogAsync(message: ScirResources.syncText).ConfigureAwait(false);
                        // With no signed-in customer nothing is uploaded, but the dialog and
                        // completion snackbar are still shown.
-                       if (TableStorageService.loggedInCustomer != null)
+                       try
                        {
-                           var samples = await DependencyService.Get<ISampleLocalDatasource>().GetAllAsListAsync();
-                           await TableStorageService.insertReadings(TableStorageService.loggedInCustomer, samples).ConfigureAwait(false);
+                           if (TableStorageService.loggedInCustomer != null)
+                           {
+                               var samples = await DependencyService.Get<ISampleLocalDatasource>().GetAllAsListAsync();
+                               await TableStorageService.insertReadings(TableStorageService.loggedInCustomer, samples).ConfigureAwait(false);
+                           }
                        }
-                       await loadingDialog.DismissAsync().ConfigureAwait(false);
+                       finally
+                       {
+                           await loadingDialog.DismissAsync().ConfigureAwait(false);
+                       }
 
                    }).ConfigureAwait(false);
                 }).ConfigureAwait(false);
@@ -635,11 +656,17 @@ namespace SciR.ViewModels
                     await Device.InvokeOnMainThreadAsync(async () =>
                     {
                         IMaterialModalPage loadingDialog = await MaterialDialog.Instance.LoadingDialogAsync(message: ScirResources.syncText).ConfigureAwait(false);
-                        if (TableStorageService.loggedInCustomer != null)
+                        try
                         {
-                            await BlobStorageService.UploadCustomerBlob(TableStorageService.loggedInCustomer).ConfigureAwait(false);
+                            if (TableStorageService.loggedInCustomer != null)
+                            {
+                                await BlobStorageService.UploadCustomerBlob(TableStorageService.loggedInCustomer).ConfigureAwait(false);
+                            }
                         }
-                        await loadingDialog.DismissAsync().ConfigureAwait(false);
+                        finally
+                        {
+                            await loadingDialog.DismissAsync().ConfigureAwait(false);
+                        }
 
                     }).ConfigureAwait(false);
                 }).ConfigureAwait(false);
@@ -663,7 +690,7 @@ namespace SciR.ViewModels
         public static event PropertyChangedEventHandler iPropertyChanged;
         private static void INotifyPropertyChanged(string v)
         {
-            iPropertyChanged?.DynamicInvoke(new PropertyChangedEventArgs(v)); ;
+            iPropertyChanged?.Invoke(null, new PropertyChangedEventArgs(v));
         }
 
         /// <summary>

@@ -21,10 +21,10 @@ namespace SciR.Views
 			InitializeComponent();
 			menuItems = new List<HomeMenuItem>
 			{
-				new HomeMenuItem {Id = MenuItemType.Login, Title = ScirResources.loginTitle, IconFamily="FAS", Icon="\uf406;" }, 
-				new HomeMenuItem { Id = MenuItemType.Measure, Title = ScirResources.measureText, IconFamily="FAS", Icon = "\uf04b;"},
-				new HomeMenuItem { Id = MenuItemType.Historic, Title = ScirResources.databaseMenu, IconFamily="FAS", Icon = "\uf1C0;" },
-				new HomeMenuItem {Id = MenuItemType.Browse, Title = ScirResources.applicationsMenu, IconFamily="FAS", Icon = "\uf03A;" }
+				new HomeMenuItem {Id = MenuItemType.Login, Title = ScirResources.loginTitle, IconFamily="FAS", Icon="\uf406" }, 
+				new HomeMenuItem { Id = MenuItemType.Measure, Title = ScirResources.measureText, IconFamily="FAS", Icon = "\uf04b"},
+				new HomeMenuItem { Id = MenuItemType.Historic, Title = ScirResources.databaseMenu, IconFamily="FAS", Icon = "\uf1C0" },
+				new HomeMenuItem {Id = MenuItemType.Browse, Title = ScirResources.applicationsMenu, IconFamily="FAS", Icon = "\uf03A" }
 			};		
 			
 			
