@@ -105,7 +105,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Bluetooth.Droid
         {
             // Devices already seen are skipped by OnScanResult until this clears them, so a new
             // scan reports them again.
-            _discoveredPeripherals.Clear();
+            lock (_syncObj) _discoveredPeripherals.Clear();
         }
 
         public void EnableNotifications(IBlePeripheral peripheral, bool enable)
@@ -116,9 +116,10 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Bluetooth.Droid
         public override void OnScanResult(Android.Bluetooth.LE.ScanCallbackType callbackType, Android.Bluetooth.LE.ScanResult result)
         {
             // Each address is reported once; repeated advertisements from the same device are
-            // dropped.
-            if (_discoveredPeripherals.ContainsKey(result.Device.Address))
-                return;
+            // dropped. The map is read and written under the lock that the connection handlers take.
+            lock (_syncObj)
+                if (_discoveredPeripherals.ContainsKey(result.Device.Address))
+                    return;
 
             // Nameless devices are left out of the map, so they are checked again on every
             // advertisement.
@@ -126,7 +127,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Bluetooth.Droid
             {
                 Console.WriteLine("OnScanResult: name={0}, id={1}", result.Device.Name, result.Device.Address);
                 AndroidBlePeripheral abp = new AndroidBlePeripheral(result.Device);
-                _discoveredPeripherals.Add(result.Device.Address, abp);
+                lock (_syncObj) _discoveredPeripherals.Add(result.Device.Address, abp);
                 OnPeripheralDiscovered(abp);
             }
         }
@@ -216,7 +217,8 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Bluetooth.Droid
         {
             // Notifications from characteristics not found on any connected peripheral are dropped
             // silently.
-            IBleCharacteristic blc = GetCachedCharacteristic(gattCharacteristic);
+            IBleCharacteristic blc;
+            lock (_syncObj) blc = GetCachedCharacteristic(gattCharacteristic);
             if (blc != null)
             {
                 byte[] newValue = gattCharacteristic.GetValue();
@@ -236,8 +238,8 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Bluetooth.Droid
                 return foundBleCharacteristic;
 
             BluetoothGattService gattService = gattCharacteristic.Service;
-            // This walks the connected map without taking the lock that the connection handlers
-            // hold.
+            // The caller holds the lock that the connection handlers take, so the connected map
+            // and the cache do not change while this walks them.
             foreach (AndroidBlePeripheral abp in _connectedPeripherals.Values)
             {
                 foreach (AndroidBleService abs in abp.Services)

@@ -274,21 +274,29 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Bluetooth
         /// <param name="item"></param>
         private Boolean SafeEnqueue(Byte item)
         {
-            // Returns false once Dispose has nulled the queue or event, which makes the handler
-            // stop early.
-            if (_inboundBytes != null)
+            // Returns false once Dispose has nulled the queue or disposed the event, which makes the
+            // handler stop early. Each field is read once, as Dispose may null it meanwhile.
+            var inboundBytes = _inboundBytes;
+            var byteAvailableEvent = _byteAvailableEvent;
+            if (inboundBytes != null)
             {
-                lock (_inboundBytes)
+                lock (inboundBytes)
                 {
-                    _inboundBytes.Enqueue(item);
+                    inboundBytes.Enqueue(item);
                 }
 
                 // Notify the reader thread that there is some 
                 // data available to process.
-                if (_byteAvailableEvent != null)
+                if (byteAvailableEvent != null)
                 {
-                    _byteAvailableEvent.Set();
-                    return true;
+                    try
+                    {
+                        byteAvailableEvent.Set();
+                        return true;
+                    }
+                    catch (ObjectDisposedException)
+                    {
+                    }
                 }
             }
             return false;

@@ -35,11 +35,12 @@ namespace SciR.Droid.Service
             // Reads the source recorded by the last CopyFileToDownloads call, so that call must
             // come first.
             Stream inputStream = MainActivity.CurrentActivity.ContentResolver.OpenInputStream(lastCopyRequestUri);
-            Stream outputStream = MainActivity.CurrentActivity.ContentResolver.OpenOutputStream(newDir);
-            // Copy errors are only logged, so a failed copy can leave a partial or empty file at
-            // the chosen location.
+            Stream outputStream = null;
+            // Copy errors are shown to the user; a failed copy can leave a partial or empty file
+            // at the chosen location.
             try
             {
+                outputStream = MainActivity.CurrentActivity.ContentResolver.OpenOutputStream(newDir);
                 byte[] buffer = new byte[1024];
                 int length;
                 while ((length = inputStream.Read(buffer)) > 0)
@@ -50,10 +51,11 @@ namespace SciR.Droid.Service
             catch (Exception e)
             {
                 System.Console.WriteLine(e.Message);
+                Xamarin.Forms.Application.Current.MainPage.DisplayAlert(SciR.Resources.ScirResources.notificationText, e.Message, "OK");
             }
             finally
             {
-                outputStream.Close();
+                outputStream?.Close();
                 inputStream.Close();
             }
         }
