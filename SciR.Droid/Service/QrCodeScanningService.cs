@@ -12,7 +12,7 @@ namespace SciR.Droid.Service
         {
             var options = new MobileBarcodeScanningOptions
             {
-                PossibleFormats = ((ZXing.BarcodeFormat[])System.Enum.GetValues(typeof(ZXing.BarcodeFormat))).Cast<ZXing.BarcodeFormat>().ToList()
+                PossibleFormats = System.Enum.GetValues(typeof(ZXing.BarcodeFormat)).Cast<ZXing.BarcodeFormat>().ToList()
             };
             var scanner = new MobileBarcodeScanner
             {
