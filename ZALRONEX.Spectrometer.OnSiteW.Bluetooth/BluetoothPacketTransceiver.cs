@@ -218,12 +218,12 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Bluetooth
 
                     // An STX always starts a new frame, dropping any unfinished one, so a lost ETX
                     // costs only that frame.
-                    if (inputByte == (Int32)Globals.STX)
+                    if (inputByte == Globals.STX)
                     {
                         packetBuffer = new MemoryStream();
                         packetBuffer.WriteByte((Byte)inputByte);
                     }
-                    else if (inputByte == (Int32)Globals.ETX)
+                    else if (inputByte == Globals.ETX)
                     {
                         // An ETX with no open frame is ignored.
                         if (packetBuffer != null)
