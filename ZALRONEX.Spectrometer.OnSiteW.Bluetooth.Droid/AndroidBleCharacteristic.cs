@@ -16,10 +16,9 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Bluetooth.Droid
         {
             _gatt = gatt;
             BluetoothGattCharacteristic = gattCharacteristic;
-            string stringUUID = gattCharacteristic.Uuid.ToString();
             // The platform UUID string is parsed into a Guid so the app compares characteristics
             // without Java types.
-            CharacteristicUUID = Guid.Parse(stringUUID);
+            CharacteristicUUID = Guid.Parse(gattCharacteristic.Uuid.ToString());
 
             Console.WriteLine("AndroidBleCharacteristic: {0}", CharacteristicUUID.ToString());
         }

@@ -13,17 +13,15 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Bluetooth.Droid
         internal AndroidBleService(BluetoothGattService gattService, Android.Bluetooth.BluetoothGatt gatt)
         {
             BluetoothGattService = gattService;
-            string stringUUID = gattService.Uuid.ToString();
             // The UUID is held as a Guid so callers can match services without Java UUID types.
-            ServiceUUID = Guid.Parse(stringUUID);
+            ServiceUUID = Guid.Parse(gattService.Uuid.ToString());
 
             Console.WriteLine("AndroidBleService: {0}", ServiceUUID.ToString());
 
             var characteristics = new List<IBleCharacteristic>();
             foreach (Android.Bluetooth.BluetoothGattCharacteristic characteristic in gattService.Characteristics)
             {
-                IBleCharacteristic ch = new AndroidBleCharacteristic(characteristic, gatt);
-                characteristics.Add(ch);
+                characteristics.Add(new AndroidBleCharacteristic(characteristic, gatt));
             }
             Characteristics = characteristics;
         }

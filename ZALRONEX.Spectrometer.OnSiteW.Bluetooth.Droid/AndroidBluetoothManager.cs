@@ -35,8 +35,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Bluetooth.Droid
             _characteristicCache = new Dictionary<Android.Bluetooth.BluetoothGattCharacteristic, IBleCharacteristic>();
 
 
-            var c = Application.Context;
-            _bluetoothMgr = (BluetoothManager)c.GetSystemService(Context.BluetoothService);
+            _bluetoothMgr = (BluetoothManager)Application.Context.GetSystemService(Context.BluetoothService);
             _gattCallback = new GattCallback();
             _gattCallback.DeviceConnected += gattCallback_DeviceConnected;
             _gattCallback.DeviceDisconnected += gattCallback_DeviceDisconnected;
