@@ -103,7 +103,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
       // array is left unchanged.
       int i = (block.Length - 2);
 
-      ushort crc = Globals.CalculateMemoryBlockCRC(((byte[])(block.Take(i).ToArray())));
+      ushort crc = Globals.CalculateMemoryBlockCRC(block.Take(i).ToArray());
 
       crcBlock[i++] = ((byte)(crc & 0xff));
       crcBlock[i++] = ((byte)(crc >> 8));

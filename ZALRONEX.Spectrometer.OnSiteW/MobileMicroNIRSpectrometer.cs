@@ -840,7 +840,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
             else
             {
                 // LampsOn is explicitly cleared when the mode or optical mode does not want lamps.
-                flags &= (CompositeCommandFlags)~CompositeCommandFlags.LampsOn;
+                flags &= ~CompositeCommandFlags.LampsOn;
             }
 
             if (this.IsAutonomous())

@@ -315,7 +315,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
             // For example, 600, 100 and 1100 give 0.5. Equal reference and zero values divide by
             // zero.
             Func<int, double> vfunc = (int pixel) => { return ((vs[pixel] - vz[pixel]) / (vr[pixel] - vz[pixel])); };
-            List<double> CII = ((IEnumerable<int>)Enumerable.Range(0, NativeDataLength)).Select(vfunc).ToList();
+            List<double> CII = Enumerable.Range(0, NativeDataLength).Select(vfunc).ToList();
 
             List<double> CIII = CubicSpline.StandardizeSpectra(StandardWavelengthList, NativeWavelengthList, CII);
             // Absorbance is -log10 of the standardized ratio, so a ratio of 0.1 gives 1.0. Zero or

@@ -267,7 +267,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Emulator
         public async Task<uint> GetFirmwareVersionAsync()
         {
             await Task.Delay(1);
-            return (uint)0x0109;
+            return 0x0109;
         }
 
         /* ao_parameter */

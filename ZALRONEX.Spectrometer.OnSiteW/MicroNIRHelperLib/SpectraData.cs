@@ -336,7 +336,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.MicroNIRHelperLib
 
             // With the four-digit hex format, 0x0005 prints as "0x0005", so every row has the same
             // width.
-            sb.AppendFormat("0x{0:X4},", (UInt16) FlagBits);
+            sb.AppendFormat("0x{0:X4},", FlagBits);
             sb.AppendFormat("{0},", IntegrationTimeUs);
             sb.AppendFormat("{0},", Replicates);
             sb.AppendFormat("{0},", ScanTypeConverter.ToString(ScanType));
