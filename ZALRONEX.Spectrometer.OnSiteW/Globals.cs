@@ -124,9 +124,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
       {
         stream.WriteByte(Globals.SUB);
 
-        byte b = ((byte)(value ^ 0x80));
-
-        stream.WriteByte(b);
+        stream.WriteByte((byte)(value ^ 0x80));
 
         crc = UpdateCRC(crc, value);
       }

@@ -131,8 +131,6 @@ namespace ZALRONEX.Spectrometer.OnSiteW
                 await GetFirmwareVersionNumberAsync();
             }
 
-            uint minVer = FirmwareVersionConverter.ToUInt32(minVersion);
-            uint currentVersion = FirmwareVersionConverter.ToUInt32(FirmwareVersionNumber);
             return Firmware.CompareFirmwareVersions.Compare(minVersion, FirmwareVersionNumber) >= 0;
         }
 
@@ -464,8 +462,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
             //
             // 3. Get Factory serial number (NIRS####)
             //
-            string fsn = await this.unir.GetFactorySerialNumberAsync();
-            this.FactorySerialNumber = fsn;
+            this.FactorySerialNumber = await this.unir.GetFactorySerialNumberAsync();
 
 
             //
@@ -638,8 +635,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
 
             while (iter < boundary)
             {
-                var var = await this.unir.GetQualificationStatusAsync((uint)iter);
-                oqpq.Add(var);
+                oqpq.Add(await this.unir.GetQualificationStatusAsync((uint)iter));
 
                 iter++;
             }

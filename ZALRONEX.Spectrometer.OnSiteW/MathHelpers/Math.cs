@@ -27,8 +27,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.MathHelpers
 
             for (int ix = 1; ix < (N-1); ++ix)
             {
-                double num = (double)ix;
-                double point = w1 + num * (w2 - w1) / (N-1);
+                double point = w1 + ix * (w2 - w1) / (N-1);
 
                 points.Add(point);
             }

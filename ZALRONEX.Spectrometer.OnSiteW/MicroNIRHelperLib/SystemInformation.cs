@@ -25,9 +25,8 @@ namespace ZALRONEX.Spectrometer.OnSiteW.MicroNIRHelperLib
             // halves of the ID in [1] and [2].
             TimeStamp = DateConverter.FromMicroNIRFormat(array[0]);
 
-            int idx = 1;
             // array[2] is passed as the high word and array[1] as the low word.
-            PSoCID = LongConverter.FromUInt(array[1 + idx], array[0 + idx]);
+            PSoCID = LongConverter.FromUInt(array[2], array[1]);
         }
 
         public long PSoCID { get; set; }
