@@ -235,8 +235,8 @@ namespace ZALRONEX.Spectrometer.OnSiteW
                 return;
             }
 
-            if (rawPacket[0] != 0x02 ||
-                rawPacket[rawPacket.Length - 1] != 0x03)
+            if (rawPacket[0] != Globals.STX ||
+                rawPacket[rawPacket.Length - 1] != Globals.ETX)
             {
                 // Packet must be framed by SOF and EOF bytes
                 OnPacketDropped();
@@ -253,13 +253,13 @@ namespace ZALRONEX.Spectrometer.OnSiteW
                 bool encodedByteFixupNeeded = false;
                 for (int i = 1; i <= lengthOfSectionToDecode; i++)
                 {
-                    if (rawPacket[i] == 0x02 || rawPacket[i] == 0x03)
+                    if (rawPacket[i] == Globals.STX || rawPacket[i] == Globals.ETX)
                     {
                         // Encoder always encodes SOF / EOF values.  They should never appear in the data.
                         OnPacketDropped();
                         return;
                     }
-                    else if (rawPacket[i] == 0x1A)
+                    else if (rawPacket[i] == Globals.SUB)
                     {
                         encodedByteFixupNeeded = true;
                     }
@@ -304,7 +304,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
             byte msb = rawPacket[posn + 1];
             byte mask = 0x80;
 
-            if (rawPacket[posn] == 0x1A)
+            if (rawPacket[posn] == Globals.SUB)
             {
                 //
                 // ESC was encoded in LSB
@@ -315,7 +315,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
             }
             posn--;
 
-            if (rawPacket[posn] == 0x1A)
+            if (rawPacket[posn] == Globals.SUB)
             {
                 //
                 // ESC was encoded in MSB
@@ -325,7 +325,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
             }
             posn--;
 
-            if ((crclen > 2) && (rawPacket[posn] == 0x1A))
+            if ((crclen > 2) && (rawPacket[posn] == Globals.SUB))
             {
                 //
                 // ESC was encoded in wicket postion
