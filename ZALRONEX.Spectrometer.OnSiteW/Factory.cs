@@ -429,7 +429,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
     /// </summary>
     public static byte[] CreateGetQualificationStatusCommand(uint index)
     {
-      byte i = (byte)((index < 4) ? Convert.ToByte(index) : 0);
+      byte i = (byte)((index < SystemConstants.QualificationStatusLength) ? Convert.ToByte(index) : 0);
 
       return CreateGenericGetCommand((byte)(Command.OQPQ_0 + i));
     }
@@ -439,7 +439,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
     /// </summary>
     public static byte[] CreateSetQualificationStatusCommand(uint index, uint value, uint passkey)
     {
-      byte i = (byte)((index < 4) ? Convert.ToByte(index) : 0);
+      byte i = (byte)((index < SystemConstants.QualificationStatusLength) ? Convert.ToByte(index) : 0);
 
       return (CreateGenericSetUintCommandWithPasskey((byte)(Command.OQPQ_0 + i), value, passkey));
     }

@@ -226,7 +226,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
         {
             // The block index must be in 0..511, and every write is exactly 256 bytes. That gives
             // 512 * 256 = 131072 addressable bytes.
-            if (index >= 512)
+            if (index >= SystemConstants.NonVolatileMemoryBlockCount)
             {
                 throw new ArgumentException("Invalid index.");
             }
@@ -236,7 +236,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
                 throw new ArgumentNullException("block");
             }
 
-            if (block.Length != 256)
+            if (block.Length != SystemConstants.NonVolatileMemoryBlockSize)
             {
                 throw new ArgumentException("Invalid block size.");
             }
@@ -247,7 +247,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW
         public async Task<byte[]> ReadNonVolatileMemoryBlockAsync(uint index)
         {
             // Same index range as the write; the block size is not checked here.
-            if (index >= 512)
+            if (index >= SystemConstants.NonVolatileMemoryBlockCount)
             {
                 throw new ArgumentException("Invalid index.");
             }

@@ -48,7 +48,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Emulator
         private bool _lamps = false;
         private byte _gain = 0;
         private uint _led = 0;
-        private UInt32[] _qualificationstatus = new UInt32[4];
+        private UInt32[] _qualificationstatus = new UInt32[SystemConstants.QualificationStatusLength];
 
         private uint _w1 = 0xDDB5B;
         private uint _w2 = 0x19ED33;
@@ -56,7 +56,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Emulator
         private uint _nit = 10000;
         private uint _it = 9800;
         private uint _rep = 50;
-        private uint _pixels = 128;
+        private uint _pixels = SystemConstants.NumberNativePixels;
         private string fsn = "M1-0000002";
         private uint _mbd = 0x7DF0113;
         private uint _mcd = 0x7E0060F;
@@ -220,7 +220,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Emulator
             // Nine values in a fixed order: W1, W2, nominal integration time, build date,
             // calibration date, lamp voltage, compatibility, saturation threshold and wavelength
             // identifier. Callers read them by position, so the order must not change.
-            uint[] calinfo = new uint[9];
+            uint[] calinfo = new uint[SystemConstants.CalibrationInfoLength];
             int i = 0;
             calinfo[i++] = _w1;
             calinfo[i++] = _w2;
@@ -599,11 +599,11 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Emulator
             // Valid block indices are 0 to 511 and each block is exactly 256 bytes. The checks run
             // before the delay, so invalid arguments throw synchronously instead of producing a
             // faulted task.
-            if (index >= 512)
+            if (index >= SystemConstants.NonVolatileMemoryBlockCount)
                 throw new ArgumentException("Invalid index.");
             if (block == null)
                 throw new ArgumentNullException("block");
-            if (block.Length != 256)
+            if (block.Length != SystemConstants.NonVolatileMemoryBlockSize)
                 throw new ArgumentException("Invalid block size.");
 
             await Task.Delay(1);
@@ -611,7 +611,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Emulator
 
         public async Task<byte[]> ReadNonVolatileMemoryBlockAsync(uint index)
         {
-            if (index >= 512)
+            if (index >= SystemConstants.NonVolatileMemoryBlockCount)
                 throw new ArgumentException("Invalid index.");
 
             await Task.Delay(1);
@@ -622,7 +622,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Emulator
         public async Task<UInt32[]> GetOperationInfoAsync()
         {
             await Task.Delay(1);
-            uint[] opinfo = new uint[8];
+            uint[] opinfo = new uint[SystemConstants.OperationInfoLength];
             int i = 0;
             opinfo[i++] = 0x18b; // MCU
             opinfo[i++] = 0;     // Analog 1
@@ -639,7 +639,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.Emulator
         public async Task<UInt32[]> GetSystemInfoAsync()
         {
             await Task.Delay(1);
-            uint[] opinfo = new uint[8];
+            uint[] opinfo = new uint[SystemConstants.SystemInfoLength];
             int i = 0;
             opinfo[i++] = 0;     // System Status(Legacy use)
             opinfo[i++] = 0;     // Reserved0

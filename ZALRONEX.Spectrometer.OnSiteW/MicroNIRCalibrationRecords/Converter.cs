@@ -16,7 +16,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.MicroNIRCalibrationRecords
             {
                 SerialNumber = serialNumber,
                 Simulation = false,
-                PixelsCount = 128
+                PixelsCount = SystemConstants.NumberNativePixels
             };
 
             // A null block from CombineFragments arrives here unchecked.

@@ -364,9 +364,8 @@ namespace ZALRONEX.Spectrometer.OnSiteW.MicroNIRHelperLib
             StringBuilder sb = new StringBuilder();
 
             sb.Append("SpectraCounter,");
-            // The 128 is hard-coded; it must stay equal to PixelCount so that header and data
-            // columns line up.
-            sb.Append(string.Join(",", Enumerable.Range(1, 128).Select(x => "Pixel " + x)));
+            // One column per pixel, so that header and data columns line up.
+            sb.Append(string.Join(",", Enumerable.Range(1, PixelCount).Select(x => "Pixel " + x)));
             sb.Append(",");
             // Field order must match ToString exactly. SystemTickCounter is not in either.
             sb.Append("Temperature,FlagBits,IntegrationTimeUs,Replicates,ScanType,BatteryPercentage,BatteryFlags");

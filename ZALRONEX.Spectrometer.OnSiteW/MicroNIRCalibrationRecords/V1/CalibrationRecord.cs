@@ -12,7 +12,7 @@ namespace ZALRONEX.Spectrometer.OnSiteW.MicroNIRCalibrationRecords.V1
         /// <summary>
         /// Create and Decode use this count for the number of TBNN and TBND rows.
         /// </summary>
-        protected int pxc = 128;
+        protected int pxc = SystemConstants.NumberNativePixels;
 
         public CalibrationRecord()
         {

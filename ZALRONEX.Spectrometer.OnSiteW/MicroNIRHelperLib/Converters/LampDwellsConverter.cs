@@ -24,10 +24,10 @@ namespace ZALRONEX.Spectrometer.OnSiteW.MicroNIRHelperLib.Converters
         {
             // Each 16-bit step count is scaled back by 100; for example, 5 steps becomes 500 us.
             LampDwells dwells = new LampDwells() { Off = Convert.ToUInt16(value & 0xFFFF) };
-            dwells.Off *= 100;
+            dwells.Off *= Quantization;
 
             dwells.On = Convert.ToUInt16((value >> 16) & 0xFFFF);
-            dwells.On *= 100;
+            dwells.On *= Quantization;
 
             return dwells;
         }
