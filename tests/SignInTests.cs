@@ -163,7 +163,7 @@ public class SignInTests : IDisposable
             TableStorageService.loggedInCustomer = null;
             string heard = null;
             PropertyChangedEventHandler listener = (s, e) => heard = e.PropertyName;
-            LoginViewModel.iPropertyChanged += listener;
+            LoginViewModel.StaticPropertyChanged += listener;
             try
             {
                 var vm = app.OnMain(() => (LoginViewModel)new LoginPage().BindingContext);
@@ -171,7 +171,7 @@ public class SignInTests : IDisposable
                 Assert.Equal("UserLogged", heard);
                 return vm;
             }
-            finally { LoginViewModel.iPropertyChanged -= listener; }
+            finally { LoginViewModel.StaticPropertyChanged -= listener; }
         }
         await Restart();
         Assert.True(flags.GetUserLoginCacheMigrated() && flags.GetApplicationsMigrated() && flags.GetSamplesMigrated());

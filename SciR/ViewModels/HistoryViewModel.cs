@@ -81,10 +81,10 @@ namespace SciR.ViewModels
                             // replaces the collection, so the Items setter raises the instance
                             // PropertyChanged for bound views.
                             Items = new System.Collections.ObjectModel.ObservableCollection<Classes.SampleData>(Items.Reverse());
-                            // This raises the static iPropertyChanged event with a null sender, so
+                            // This raises the StaticPropertyChanged event with a null sender, so
                             // it reaches listeners on every instance, separately from the instance
                             // notification.
-                            INotifyPropertyChanged("Items");
+                            OnStaticPropertyChanged("Items");
 
                             // With no stored samples, a single placeholder entry replaces the list
                             // so the history screen never shows an empty list.
@@ -94,7 +94,7 @@ namespace SciR.ViewModels
                                 var emptyDatabase = new Classes.SampleData();
                                 emptyDatabase.Name = "<Database Empty>";
                                 Items.Add(emptyDatabase);
-                                INotifyPropertyChanged("Items");
+                                OnStaticPropertyChanged("Items");
                             }
                             IsBusy = false;
                         }
@@ -119,10 +119,10 @@ namespace SciR.ViewModels
             }
         }
 
-        public static event System.ComponentModel.PropertyChangedEventHandler iPropertyChanged;
-        private static void INotifyPropertyChanged(string v)
+        public static event System.ComponentModel.PropertyChangedEventHandler StaticPropertyChanged;
+        private static void OnStaticPropertyChanged(string propertyName)
         {
-            iPropertyChanged?.Invoke(null, new System.ComponentModel.PropertyChangedEventArgs(v));
+            StaticPropertyChanged?.Invoke(null, new System.ComponentModel.PropertyChangedEventArgs(propertyName));
         }
 
         private async Task BackupDbCommandExecute()

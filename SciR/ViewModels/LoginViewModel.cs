@@ -502,9 +502,9 @@ namespace SciR.ViewModels
                     {
                         CustomerCanLogout = true;
                         UserLogged = true;
-                        // Also raises the static iPropertyChanged event, for listeners outside
+                        // Also raises the StaticPropertyChanged event, for listeners outside
                         // this instance.
-                        INotifyPropertyChanged("UserLogged");
+                        OnStaticPropertyChanged("UserLogged");
                         LogInFormVisible = false;
                         fillUserInfo();
                         App app = App.Singleton;
@@ -687,10 +687,10 @@ namespace SciR.ViewModels
             }
         }
 
-        public static event PropertyChangedEventHandler iPropertyChanged;
-        private static void INotifyPropertyChanged(string v)
+        public static event PropertyChangedEventHandler StaticPropertyChanged;
+        private static void OnStaticPropertyChanged(string propertyName)
         {
-            iPropertyChanged?.Invoke(null, new PropertyChangedEventArgs(v));
+            StaticPropertyChanged?.Invoke(null, new PropertyChangedEventArgs(propertyName));
         }
 
         /// <summary>
