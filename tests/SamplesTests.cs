@@ -163,7 +163,7 @@ public class SamplesTests
         await Reset(Sample("Milho 1", 1));
         var nav = await OpenHistory();
         var backup = Path.Combine(app.Home, "Download", "ispectral_banco_de_dados.db3");
-        var db = DependencyService.Get<DbContext>().GetDbDir;
+        var db = DependencyService.Get<DbContext>().DbPath;
         await WithActivities(async () =>
         {
             app.OnMain(() => { ((IMenuItemController)nav.RootPage.ToolbarItems.First(t => t.Text == "Backup")).Activate(); return 0; });

@@ -19,15 +19,15 @@ namespace SciR.SqliteDatabase
 
         public DbContext()
         {
-            GetDbDir = DependencyService.Get<IHelper>().GetFilePath(DbFileName);
-            connection = new SQLiteAsyncConnection(GetDbDir);
+            DbPath = DependencyService.Get<IHelper>().GetFilePath(DbFileName);
+            connection = new SQLiteAsyncConnection(DbPath);
             init = new Lazy<Task>(() => connection.CreateTablesAsync<SampleData, UniversalApplication, ScanConfigs>());
         }
 
         /// <summary>
         /// Full path of the database file.
         /// </summary>
-        public string GetDbDir { get; }
+        public string DbPath { get; }
 
         /// <summary>
         /// Creates the tables once; the datasources await it before each use.

@@ -136,12 +136,12 @@ namespace SciR.ViewModels
             // Storage read and write permission are requested before the copy.
             await this.CheckAndAskPermissionAsync<Permissions.StorageRead>("Você precisa conceder acesso ao armazenamento!");
             await this.CheckAndAskPermissionAsync<Permissions.StorageWrite>("Você precisa conceder acesso ao armazenamento!");
-            var dbName = DependencyService.Get<SqliteDatabase.DbContext>();
+            var dbContext = DependencyService.Get<SqliteDatabase.DbContext>();
             try
             {
                 var saveFilePath = "ispectral_banco_de_dados.db3";
                 // save a copy to downloads folder
-                DependencyService.Get<IFileCopyService>().CopyFileToDownloads(dbName.GetDbDir, saveFilePath);
+                DependencyService.Get<IFileCopyService>().CopyFileToDownloads(dbContext.DbPath, saveFilePath);
             }
             catch (Exception)
             {
