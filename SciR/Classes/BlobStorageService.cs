@@ -17,7 +17,6 @@ namespace SciR.Classes
         {
             try
             {
-                List<UniversalApplication> universalApplications = new List<UniversalApplication>();
                 if (Microsoft.WindowsAzure.Storage.CloudStorageAccount.TryParse(customerLicense,
                                                           out Microsoft.WindowsAzure.Storage.CloudStorageAccount storageAccount))
                 {
@@ -143,7 +142,6 @@ namespace SciR.Classes
             try
             {
                 Aes256 enc = new Aes256();
-                List<UniversalApplication> universalApplications = new List<UniversalApplication>();
 
                 if (Microsoft.WindowsAzure.Storage.CloudStorageAccount.TryParse(enc.Decrip(customer.License),
                                                           out Microsoft.WindowsAzure.Storage.CloudStorageAccount storageAccount))

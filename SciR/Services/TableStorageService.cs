@@ -55,7 +55,6 @@ namespace SciR.Services
                 streamWriter.Write(dataBytes, 0, dataBytes.Length);
 
                 var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-                var headers = httpResponse.Headers;
                 var encoding = System.Text.Encoding.UTF8;
 
                 using (var streamReader = new StreamReader(httpResponse.GetResponseStream(), encoding))
@@ -117,7 +116,6 @@ namespace SciR.Services
                 streamWriter.Write(dataBytes, 0, dataBytes.Length);
 
                 var httpResponse = (HttpWebResponse)httpWebRequest.GetResponse();
-                var headers = httpResponse.Headers;
                 var encoding = System.Text.Encoding.UTF8;
 
                 using (var streamReader = new StreamReader(httpResponse.GetResponseStream(), encoding))

@@ -95,8 +95,6 @@ namespace SciR.ViewModels
         /// </summary>
         void HandlePeripheralDiscovered(IBlePeripheral p)
         {
-            var manager = DependencyService.Get<IBluetoothManager>();
-
             bool already_added = false;
             foreach (IBlePeripheral d in DiscoveredPeripherals)
             {

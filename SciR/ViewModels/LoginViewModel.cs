@@ -186,7 +186,6 @@ namespace SciR.ViewModels
 
                 if (!cacheuser)
                 {
-                    var current = Connectivity.NetworkAccess;
                     var profiles = Connectivity.ConnectionProfiles;
                     string conPro = "offline";
                     // Wi-Fi is checked after cellular, so it wins when both are present. The label

@@ -43,7 +43,6 @@ namespace SciR.Views
             try
             {
                 base.OnAppearing();
-                var vm = BindingContext;
             }
             catch (Exception ex)
             {
