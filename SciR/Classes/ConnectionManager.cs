@@ -214,8 +214,7 @@ namespace SciR.Classes
             if (bleService != null)
             {
                 var txPortChrUUID = MicroNIRGUID.NotifyCharacteristic;
-                var chr = bleService.Characteristics.FirstOrDefault(c => c.CharacteristicUUID == txPortChrUUID);
-                return chr;
+                return bleService.Characteristics.FirstOrDefault(c => c.CharacteristicUUID == txPortChrUUID);
             }
 
             return null;
@@ -228,8 +227,7 @@ namespace SciR.Classes
             if (bleService != null)
             {
                 var writeCharacteristicUUID = MicroNIRGUID.WriteCharacteristic;
-                var chr = bleService.Characteristics.FirstOrDefault(c => c.CharacteristicUUID == writeCharacteristicUUID);
-                return chr;
+                return bleService.Characteristics.FirstOrDefault(c => c.CharacteristicUUID == writeCharacteristicUUID);
             }
 
             return null;

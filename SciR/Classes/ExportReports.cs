@@ -143,9 +143,8 @@ namespace SciR.Classes
             //Associate the data source
             var myList = getDummyData();
             // PdfGrid builds its columns from the properties of the items in the data source.
-            var dataSource = (System.Collections.IEnumerable)myList;
             PdfGrid pdfGrid = new PdfGrid();
-            pdfGrid.DataSource = dataSource;
+            pdfGrid.DataSource = myList;
 
             //Apply the cell layout settings
             PdfGridCellStyle cellStyle = new PdfGridCellStyle();

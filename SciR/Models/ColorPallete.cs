@@ -45,8 +45,7 @@ namespace SciR.Models
         {
             Random randomNum = new Random();
             int index = randomNum.Next(Colors.Count);
-            var Stg = Colors[index];
-            return Stg;
+            return Colors[index];
 
         }
 

@@ -60,8 +60,7 @@ namespace SciR.ViewModels
                 }
                 else
                 {
-                    var _apps = await DependencyService.Get<IApplicationLocalDatasource>().GetAllAsListAsync();
-                    _items = _apps;
+                    _items = await DependencyService.Get<IApplicationLocalDatasource>().GetAllAsListAsync();
                 }
 
                 // Items is bound to the UI, so it is cleared and refilled on the main thread.

@@ -228,8 +228,7 @@ namespace SciR.ViewModels
 
                         await tableApp.GetCustomerCloudApplications(user, pass);
 
-                        App app = App.Singleton;
-                        app.readyApps = await DependencyService.Get<IApplicationLocalDatasource>().GetAllAsListAsync();
+                        App.Singleton.readyApps = await DependencyService.Get<IApplicationLocalDatasource>().GetAllAsListAsync();
 
                         CustomerCanLogout = true;
                         UserLogged = true;
@@ -506,8 +505,7 @@ namespace SciR.ViewModels
                         OnStaticPropertyChanged("UserLogged");
                         LogInFormVisible = false;
                         fillUserInfo();
-                        App app = App.Singleton;
-                        app.readyApps = await DependencyService.Get<IApplicationLocalDatasource>().GetAllAsListAsync();
+                        App.Singleton.readyApps = await DependencyService.Get<IApplicationLocalDatasource>().GetAllAsListAsync();
                     });
 
                     return true;
