@@ -634,8 +634,8 @@ namespace SciR.Classes
                 string currentDateTime = System.DateTime.Now.ToString();
                 // Formatting to text and parsing back through the current culture drops everything
                 // below whole seconds.
-                System.DateTime datevalue = (System.DateTime)System.Convert.ToDateTime(
-                    currentDateTime.ToString());
+                System.DateTime datevalue = System.Convert.ToDateTime(
+                    currentDateTime);
 
                 String day = datevalue.Day.ToString();
                 String month = datevalue.ToString("MMM");
