@@ -190,7 +190,7 @@ namespace SciR.Services
                             UniversalConverters converters = new UniversalConverters();
                             TableOperation insertOperation = TableOperation.InsertOrMerge(converters.sampleDataToUniversalSampleData(customer, item));
                             TableResult tableResult = readingsTable.Execute(insertOperation);
-                            bool response = tableResult.HttpStatusCode == 204;
+                            bool response = tableResult.HttpStatusCode == (int)HttpStatusCode.NoContent;
                             UniversalSampleData result = (UniversalSampleData)tableResult.Result;
 
                             //Needs correct ETag to confirm is Update

@@ -129,7 +129,7 @@ namespace SciR.ViewModels
         {
             // The backup copies to the downloads folder only on Android. Other platforms return
             // without doing anything.
-            if (Device.RuntimePlatform != "Android")
+            if (Device.RuntimePlatform != Device.Android)
             {
                 return;
             }
