@@ -122,9 +122,9 @@ namespace SciR.Classes
 
             string name = "User: User Complete Name" + "\n";
             string address = "E-mail: useremail@mail.example" + "\n";
-            string aux = "Company: Example Labs" + "\n";
-            string aux2 = "Site: Rio Grande do Sul" + "\n";
-            title = new PdfTextElement(name+ address + aux + aux2, regularFont);
+            string company = "Company: Example Labs" + "\n";
+            string site = "Site: Rio Grande do Sul" + "\n";
+            title = new PdfTextElement(name+ address + company + site, regularFont);
             title.Brush = new PdfSolidBrush(new PdfColor(33, 33, 33));
             result = title.Draw(page, new PointF(10, result.Bounds.Bottom + 25));
 
@@ -272,9 +272,9 @@ namespace SciR.Classes
 
             string name = "User: User Complete Name" + "\n";
             string address = "E-mail: useremail@mail.example" + "\n";
-            string aux = "Company: Example Labs" + "\n";
-            string aux2 = "Site: Rio Grande do Sul" + "\n";
-            title = new PdfTextElement(name + address + aux + aux2, regularFont);
+            string company = "Company: Example Labs" + "\n";
+            string site = "Site: Rio Grande do Sul" + "\n";
+            title = new PdfTextElement(name + address + company + site, regularFont);
             title.Brush = new PdfSolidBrush(new PdfColor(33, 33, 33));
             result = title.Draw(page, new PointF(10, result.Bounds.Bottom + 25));
 
@@ -302,10 +302,10 @@ namespace SciR.Classes
             string user = "User: John Doe" + "\n";
             string sampleName = "Sample name: test01" + "\n";
             string appType = "Application/Type: POLYMER-ID" + "\n";
-            string temp = "Temperature: 13" + "\n";
+            string temperature = "Temperature: 13" + "\n";
             string serial = "Serial: M-00123" + "\n";
             string comment = "Comment: Rio Grande do Sul" + "\n";
-            result = new PdfTextElement(date+ user + sampleName + appType + temp + serial + comment, regularFont) { Brush = new PdfSolidBrush(new PdfColor(33, 33, 33)) }.Draw(page, new PointF(10, result.Bounds.Bottom + 25));
+            result = new PdfTextElement(date+ user + sampleName + appType + temperature + serial + comment, regularFont) { Brush = new PdfSolidBrush(new PdfColor(33, 33, 33)) }.Draw(page, new PointF(10, result.Bounds.Bottom + 25));
             linePen = new PdfPen(new PdfColor(33, 33, 33), 0.7f);
             startPoint = new PointF(0, result.Bounds.Bottom + 3);
             endPoint = new PointF(graphics.ClientSize.Width, result.Bounds.Bottom + 3);
@@ -425,9 +425,9 @@ namespace SciR.Classes
             // produced.
             string name = "User: " + customer.Name+ "\n";
             string address = "E-mail: "+ customer.Email + "\n";
-            string aux = "Company: "+ customer.Company + "\n";
-            string aux2 = "Site: "+customer .Site+ "\n" ;
-            title = new PdfTextElement(name + address + aux + aux2, regularFont);
+            string company = "Company: "+ customer.Company + "\n";
+            string site = "Site: "+customer .Site+ "\n" ;
+            title = new PdfTextElement(name + address + company + site, regularFont);
             title.Brush = new PdfSolidBrush(new PdfColor(33, 33, 33));
             result = title.Draw(page, new PointF(10, result.Bounds.Bottom + 25));
 
@@ -456,10 +456,10 @@ namespace SciR.Classes
             string appType = "Application/Type: " + sample.Type + "\n";
             // The temperature is formatted with the current culture, so the decimal separator
             // follows the device.
-            string temp = "Temperature: " + sample.Temperature.ToString () + "\n";
+            string temperature = "Temperature: " + sample.Temperature.ToString () + "\n";
             string serial = "Serial: " + sample.SerialNumber + "\n";
             string comment = "Comment: " + sample.Comment + "\n";
-            result = new PdfTextElement(date + user + sampleName + appType + temp + serial + comment, regularFont) { Brush = new PdfSolidBrush(new PdfColor(33, 33, 33)) }.Draw(page, new PointF(10, result.Bounds.Bottom + 25));
+            result = new PdfTextElement(date + user + sampleName + appType + temperature + serial + comment, regularFont) { Brush = new PdfSolidBrush(new PdfColor(33, 33, 33)) }.Draw(page, new PointF(10, result.Bounds.Bottom + 25));
             linePen = new PdfPen(new PdfColor(33, 33, 33), 0.7f);
             startPoint = new PointF(0, result.Bounds.Bottom + 3);
             endPoint = new PointF(graphics.ClientSize.Width, result.Bounds.Bottom + 3);
@@ -657,20 +657,20 @@ namespace SciR.Classes
                 }
 
                 var samples = await DependencyService.Get<ISampleLocalDatasource>().GetAllAsListAsync();
-                List<SampleData> vd = new List<SampleData>();
+                List<SampleData> samplesToExport = new List<SampleData>();
                 foreach (SampleData sampled in samples)
                 {
                     string txt = string.Format("SerialNumber null  or Wavelenght null. ID:{0} Name:{1}  ", sampled.ID, sampled.Name);
                     Console.WriteLine("Class FileIO WriteLiteDBofAnaliseToExcel(string FileName): " + txt);
-                    vd.Add(sampled);
+                    samplesToExport.Add(sampled);
                 }
                 // An empty store writes no file. This also keeps the writer from reading
                 // LoadedData[0] on an empty list.
-                if (vd != null && vd.Count() != 0)
+                if (samplesToExport != null && samplesToExport.Count() != 0)
                 {
                     // Whitespace is removed because a culture's month abbreviation may contain
                     // spaces.
-                    WriteAnaliseToExcel(vd, reportPath + (
+                    WriteAnaliseToExcel(samplesToExport, reportPath + (
                     ReplaceWhitespace("MicroNIR" + dataLogName + datevalue.Hour.ToString() + "-" + datevalue.Minute.ToString() + ".xlsx", "")));
                 }
             }
