@@ -43,8 +43,8 @@ namespace SciR.Services
             {
                 CustomerEntity auth = new CustomerEntity();
 
-                var k = new Guest { name = user, pass = pass };
-                string json = JsonConvert.SerializeObject(k);
+                var guest = new Guest { name = user, pass = pass };
+                string json = JsonConvert.SerializeObject(guest);
 
                 var httpWebRequest = (HttpWebRequest)WebRequest.Create((Environment.GetEnvironmentVariable("SCIR_API_URL") ?? "https://mobile-api.example") + "/api/clientAuth");
                 httpWebRequest.Method = "POST";
@@ -104,8 +104,8 @@ namespace SciR.Services
             try
             {
                 List<UniversalModelEntity> applications= new List<UniversalModelEntity>();
-                var k = new Guest { name = UserName, pass = Pass };
-                string json = JsonConvert.SerializeObject(k);
+                var guest = new Guest { name = UserName, pass = Pass };
+                string json = JsonConvert.SerializeObject(guest);
 
                 var httpWebRequest = (HttpWebRequest)WebRequest.Create((Environment.GetEnvironmentVariable("SCIR_API_URL") ?? "https://mobile-api.example") + "/api/getCustomerApplications?code=YOUR_FUNCTION_KEY");
                 httpWebRequest.Method = "POST";
@@ -125,7 +125,7 @@ namespace SciR.Services
                     List<UniversalApplication> scirApps = new List<UniversalApplication>();
 
                     var converter = new UniversalConverters(); //Converters from JSON entity to model
-                    var flipper = new UniversalApplication();
+                    var scirApp = new UniversalApplication();
                     for (int i = 0; i < applications.Count; i++)
                     {
                         UniversalModel model;
@@ -138,12 +138,12 @@ namespace SciR.Services
                         }
                         else
                         {
-                            flipper = new UniversalApplication();
-                            flipper.Id = Guid.NewGuid();
-                            flipper.Name = applications[i].ApplicationName;
-                            flipper.Models = new List<UniversalModel>();
-                            flipper.Models.Add(model);
-                            scirApps.Add(flipper);
+                            scirApp = new UniversalApplication();
+                            scirApp.Id = Guid.NewGuid();
+                            scirApp.Name = applications[i].ApplicationName;
+                            scirApp.Models = new List<UniversalModel>();
+                            scirApp.Models.Add(model);
+                            scirApps.Add(scirApp);
                         }
                     }
 
