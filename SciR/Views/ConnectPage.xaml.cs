@@ -33,13 +33,13 @@ namespace SciR.Views
         {
             try
             {
-                var pr = lvPeripherals.SelectedItem as IBlePeripheral;
+                var peripheral = lvPeripherals.SelectedItem as IBlePeripheral;
                 // SelectedItem is null when the selection is cleared, and then nothing happens.
-                if (pr != null)
+                if (peripheral != null)
                 {
                     // Cleared so the same row can be picked again when the user comes back.
                     lvPeripherals.SelectedItem = null;
-                    (BindingContext as ConnectViewModel).LinkPeripheral(pr);
+                    (BindingContext as ConnectViewModel).LinkPeripheral(peripheral);
                     // Pop this page before pushing MainPage.Connect, so the picker does not stay
                     // on the back stack under the main view.
                     await Navigation.PopAsync();
