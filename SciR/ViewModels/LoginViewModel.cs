@@ -124,13 +124,13 @@ namespace SciR.ViewModels
                 OnPropertyChanged("UserLogged");
             }
         }
-        bool hideLogInForm;
+        bool logInFormVisible;
         public bool LogInFormVisible
         {
-            get { return hideLogInForm; }
+            get { return logInFormVisible; }
             set
             {
-                hideLogInForm = value;
+                logInFormVisible = value;
 
 
                 OnPropertyChanged("LogInFormVisible");
